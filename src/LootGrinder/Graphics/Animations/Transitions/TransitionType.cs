@@ -1,0 +1,9 @@
+namespace LootGrinder.Graphics.Animations.Transitions
+{
+    public enum TransitionType
+    {
+        UNKNOWN = 0,
+        TRANSLATE,
+        END
+    }
+}

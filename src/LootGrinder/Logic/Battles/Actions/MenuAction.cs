@@ -1,0 +1,40 @@
+using Microsoft.Xna.Framework;
+
+using LootGrinder.Support;
+
+using LootGrinder.Logic.Inventory;
+using LootGrinder.Logic.Items;
+using LootGrinder.Logic.States;
+using LootGrinder.Logic.PartyMembers;
+using LootGrinder.Logic.Spells;
+using LootGrinder.Logic.Spells.SpellChecking;
+using LootGrinder.Logic.Events;
+using LootGrinder.Logic.Actors;
+
+namespace LootGrinder.Logic.Battles.Actions
+{
+    /// <summary>
+    /// Spawns an event that queues up the menu for a hero's turn
+    /// </summary>
+    public class MenuAction : IAction
+    {
+        #region Properties
+        private HeroActor hero;
+        public HeroActor Hero { get { return hero; } }
+        #endregion
+        #region Constructors
+        public MenuAction(HeroActor hero) : base(ActionType.LOGIC) 
+        {
+            this.hero = hero;
+        }
+        #endregion
+
+        #region Methods
+        public override bool Perform(GameTime gameTime)
+        {
+            EventManager.Instance.QueueEvent(new UIHeroActionMenuReadyEvent(hero));
+            return false;
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,4 @@
+namespace LootGrinder.Logic.Events
+{
+    public delegate void EventListener(Event evt);
+}

@@ -1,0 +1,6 @@
+using Microsoft.Xna.Framework.Input;
+
+namespace LootGrinder.Logic.Input
+{
+    public delegate void GamePadEvent(GamePadState gamePadState);
+}

@@ -1,0 +1,88 @@
+using System;
+using System.Xml;
+using System.Xml.Schema;
+using System.Xml.Serialization;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+
+namespace LootGrinder.Utility
+{
+    public static class UtilityCollection
+    {
+        public static List<T> ShuffleList<T>(double randVal, IEnumerable<T> original)
+        {
+            List<T> o = new List<T>(original);
+            List<T> s = new List<T>();
+            while (o.Count > 0)
+            {
+                int i = (int)(randVal * o.Count);
+                T p = o[i];
+                o.Remove(p);
+                s.Add(p);
+            }
+            return s;
+        }
+
+        /**
+         * Serializable list.
+         */
+        public class SerializableList<T> : Collection<T>, IXmlSerializable
+        {
+            public XmlSchema GetSchema()
+            {
+                return null;
+            }
+
+            public void WriteXml(XmlWriter writer)
+            {
+                List<T> list = new List<T>(base.Items);
+                SerializableList<T>.Serialize<List<T>>(list, writer, SerializableList<T>.GetExtraTypesInAssembly(typeof(T)));
+            }
+
+            public void ReadXml(XmlReader reader)
+            {
+                bool isEmpty = reader.IsEmptyElement;
+                if (isEmpty)
+                {
+                    return;
+                }
+                reader.ReadStartElement();
+                List<T> list = SerializableList<T>.Deserialize<List<T>>(reader.ReadSubtree(), SerializableList<T>.GetExtraTypesInAssembly(typeof(T)));
+                reader.ReadEndElement();
+                foreach (T t in list)
+                {
+                    base.Items.Add(t);
+                }
+                reader.ReadEndElement();
+            }
+
+            public static void Serialize<TT>(TT obj, XmlWriter writer, Type[] extraTypes)
+            {
+                XmlSerializer serializer = new XmlSerializer(typeof(TT), extraTypes);
+                serializer.Serialize(writer, obj);
+            }
+
+            public static TT Deserialize<TT>(XmlReader reader, Type[] extraTypes)
+            {
+                XmlSerializer serializer = new XmlSerializer(typeof(TT), extraTypes);
+                return (TT)serializer.Deserialize(reader);
+            }
+
+            public static Type[] GetExtraTypesInAssembly(Type BaseType)
+            {
+                List<Type> result = new List<Type>();
+                System.Reflection.Assembly assembly = BaseType.Assembly;
+                foreach (Type t in assembly.GetTypes())
+                {
+                    bool flag = !t.IsAbstract && !t.IsInterface && BaseType.IsAssignableFrom(t);
+                    if (flag)
+                    {
+                        result.Add(t);
+                    }
+                }
+                return result.ToArray();
+            }
+        }
+    }
+
+}

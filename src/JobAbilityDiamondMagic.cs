@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using LootGrinder.Logic.Items;
 using LootGrinder.Graphics.Effects;
-using LootGrinder.Logic.Items.Weapon;
+using static LootGrinder.Logic.Items.Weapon;
 using Microsoft.Xna.Framework;
 
 namespace LootGrinder.Logic.Jobs.Abilities

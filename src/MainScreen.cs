@@ -9,15 +9,12 @@ using System.Xml.Serialization;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.GamerServices;
 
-using LootGrinder.Graphics.Displays;
 using LootGrinder.Graphics.Effects;
 using LootGrinder.Logic;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Audio;
 using LootGrinder.Logic.Battles;
 using LootGrinder.Logic.Battles.Formulas;
-using LootGrinder.Logic.Characters;
-using LootGrinder.Logic.Decorators;
 using LootGrinder.Logic.Events;
 using LootGrinder.Logic.Input;
 using LootGrinder.Logic.Items;
@@ -565,7 +562,7 @@ namespace LootGrinder.Graphics.UI.Screens
                                             int amount = Player.Instance.Inventory.Items[item];
                                             if (purchaseCount > amount)
                                             {
-                                                purchaseCount = amount;
+                                                purchaseCount = (short)amount;
                                                 return;
                                             }
                                         }

@@ -3,7 +3,6 @@ using LootGrinder.Graphics.UI;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Jobs;
 using LootGrinder.Logic.Spells;
-using LootGrinder.Logic.Status;
 
 namespace LootGrinder.Logic.Items {
     public class Armor : Item {

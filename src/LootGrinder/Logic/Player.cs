@@ -3,13 +3,11 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using LootGrinder.ScreenManagement;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Spells;
 using LootGrinder.Logic.Monsters;
 using LootGrinder.Logic.Items;
 using LootGrinder.Logic.Events;
-using LootGrinder.Mathematics;
 using LootGrinder.Utility;
 using LootGrinder.Logic.Jobs;
 using LootGrinder.Logic.Audio;
@@ -51,7 +49,7 @@ namespace LootGrinder.Logic
 
         private Player()
         {
-            new EventListener(HandleEvents);
+            EventListener listener = new EventListener(HandleEvents);
         }
 
         //Until a native content manager service is added

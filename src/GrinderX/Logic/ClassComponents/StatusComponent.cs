@@ -8,11 +8,9 @@ using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Battles;
 using LootGrinder.Logic.Battles.Actions;
 using LootGrinder.Logic.Battles.Actions.HeroActions;
-using LootGrinder.Logic.Battles.Actions.MenuBattleActions;
 using LootGrinder.Logic.Battles.Actions.MonsterActions;
 using LootGrinder.Logic.Items;
 using LootGrinder.Logic.Monsters;
-using LootGrinder.Logic.Items.Equipment;
 using LootGrinder.Logic.Spells;
 using LootGrinder.Logic.Tasklets;
 using LootGrinder.Logic.Tasklets.Tasks;
@@ -20,7 +18,6 @@ using LootGrinder.Logic.Input;
 using LootGrinder.Graphics.UI.Screens;
 using LootGrinder.Utility;
 using LootGrinder.Graphics.UI;
-using LootGrinder.Logic.Heroes;
 
 namespace LootGrinder.Logic.ClassComponents
 {

@@ -5,7 +5,6 @@ using System.Collections.Generic;
 using LootGrinder.Graphics.Animations;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Battles.Formulas;
-using LootGrinder.Logic.Battles.Managers;
 using LootGrinder.Logic.Spells;
 using LootGrinder.Logic.Tasklets.Tasks;
 using LootGrinder.Logic.Items;

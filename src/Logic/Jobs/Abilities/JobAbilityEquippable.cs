@@ -5,7 +5,6 @@ using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Items;
 using ArmorType = LootGrinder.Logic.Items.Armor.ArmorType;
 using WeaponType = LootGrinder.Logic.Items.Weapon.WeaponType;
-using LootGrinder.Logic.Scripting;
 using Microsoft.Xna.Framework;
 
 namespace LootGrinder.Logic.Jobs.Abilities {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using LootGrinder.Logic.Battles;
 using LootGrinder.Logic.Battles.Actions.HeroActions;
-using LootGrinder.Logic.Effects.StatusEffects;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Graphics.Animations.Effects;
 using LootGrinder.Graphics.UI.Screens;

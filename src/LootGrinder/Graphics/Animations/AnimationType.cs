@@ -2,53 +2,53 @@ namespace LootGrinder.Graphics.Animations
 {
     public enum AnimationType
     {
-        [ContentVariableAttribute("Normal", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("Normal", typeof(Animation.AnimationHelper))]
         NORMAL = 0,
-        [ContentVariableAttribute("Ready", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("Ready", typeof(Animation.AnimationHelper))]
         READY,
-        [ContentVariableAttribute("MagicReady", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("MagicReady", typeof(Animation.AnimationHelper))]
         MAGIC_READY,
-        [ContentVariableAttribute("CastUse", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("CastUse", typeof(Animation.AnimationHelper))]
         CAST_USE,
-        [ContentVariableAttribute("MoveForward", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("MoveForward", typeof(Animation.AnimationHelper))]
         MOVE_FORWARD,
-        [ContentVariableAttribute("MoveBackward", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("MoveBackward", typeof(Animation.AnimationHelper))]
         MOVE_BACKWARD,
-        [ContentVariableAttribute("Victory", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("Victory", typeof(Animation.AnimationHelper))]
         VICTORY,
-        [ContentVariableAttribute("AttackSwingRight", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("AttackSwingRight", typeof(Animation.AnimationHelper))]
         ATTACK_SWING_RIGHT,
-        [ContentVariableAttribute("AttackSwingLeft", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("AttackSwingLeft", typeof(Animation.AnimationHelper))]
         ATTACK_SWING_LEFT,
-        [ContentVariableAttribute("AttackThrust", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("AttackThrust", typeof(Animation.AnimationHelper))]
         ATTACK_THRUST,
-        [ContentVariableAttribute("AttackJab", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("AttackJab", typeof(Animation.AnimationHelper))]
         ATTACK_JAB,
-        [ContentVariableAttribute("AttackPunchRight", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("AttackPunchRight", typeof(Animation.AnimationHelper))]
         ATTACK_PUNCH_RIGHT,
-        [ContentVariableAttribute("AttackPunchLeft", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("AttackPunchLeft", typeof(Animation.AnimationHelper))]
         ATTACK_PUNCH_LEFT,
-        [ContentVariableAttribute("BlockShield", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("BlockShield", typeof(Animation.AnimationHelper))]
         BLOCK_SHIELD,
-        [ContentVariableAttribute("BlockWeapon", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("BlockWeapon", typeof(Animation.AnimationHelper))]
         BLOCK_WEAPON,
-        [ContentVariableAttribute("Hurt", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("Hurt", typeof(Animation.AnimationHelper))]
         HURT,
-        [ContentVariableAttribute("Defend", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("Defend", typeof(Animation.AnimationHelper))]
         DEFEND,
-        [ContentVariableAttribute("Run", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("Run", typeof(Animation.AnimationHelper))]
         RUN,
-        [ContentVariableAttribute("RunAway", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("RunAway", typeof(Animation.AnimationHelper))]
         RUN_AWAY,
-        [ContentVariableAttribute("Steal", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("Steal", typeof(Animation.AnimationHelper))]
         STEAL,
-        [ContentVariableAttribute("Wounded", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("Wounded", typeof(Animation.AnimationHelper))]
         WOUNDED,
-        [ContentVariableAttribute("Dead", typeof(Animations.BaseFramesHelper))]
+        [ContentVariableAttribute("Dead", typeof(Animation.AnimationHelper))]
         DEAD,
-        [ContentVariableAttribute("MonsterFlash", typeof(Animations.Effects.MonsterFlashHelper))]
+        [ContentVariableAttribute("MonsterFlash", typeof(Effects.FlashAnimationEffect))]
         MONSTER_FLASH,
-        [ContentVariableAttribute("MonsterDeath", typeof(Animations.Effects.MonsterDeathHelper))]
+        [ContentVariableAttribute("MonsterDeath", typeof(Effects.MonsterDeathEffect))]
         MONSTER_DEATH,
         END
     }

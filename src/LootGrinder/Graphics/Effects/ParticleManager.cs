@@ -304,7 +304,7 @@ namespace LootGrinder.Graphics.Effects
         /// <param name="position">Location to trigger effect at.</param>
         public void Trigger(ParticleType particleType, ref Vector3 position)
         {
-            if (particleType == ParticleType.NONE || particleType == ParticleType.END)
+            if (particleType == ParticleType.UNKNOWN || particleType == ParticleType.END)
             {
                 throw new Exception("Unable to trigger unknown particle effect");
             }

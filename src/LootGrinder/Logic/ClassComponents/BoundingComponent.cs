@@ -2,7 +2,6 @@ using LootGrinder.Logic.Actors;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using System.IO;
-using LootGrinder.Graphics.Sprites;
 
 namespace LootGrinder.Logic.ClassComponents
 {

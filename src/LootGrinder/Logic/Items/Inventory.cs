@@ -5,7 +5,6 @@ using LootGrinder.Logic.Spells;
 using LootGrinder.Logic.Jobs;
 using System.IO;
 using LootGrinder.Logic.Actors;
-using LootGrinder.Logic.Units;
 using LootGrinder.Logic.Jobs.Abilities;
 
 namespace LootGrinder.Logic.Items
@@ -163,7 +162,7 @@ namespace LootGrinder.Logic.Items
         {
             category = category.ToLower();
             Job job = null;
-            if (hero.CurrentJobType != JobType.NULL)
+            if (hero.CurrentJobType != JobType.NONE)
                 job = hero.CurrentJob;
             List<Weapon.WeaponType> weaponCats = new List<Weapon.WeaponType>();
             List<Armor.ArmorType> armorCats = new List<Armor.ArmorType>();

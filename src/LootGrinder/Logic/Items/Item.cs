@@ -1,9 +1,7 @@
 using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Graphics;
-using LootGrinder.Mathematics;
 using LootGrinder.Logic.Tasklets;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Tasklets.Tasks;

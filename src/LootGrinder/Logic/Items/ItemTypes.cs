@@ -4,16 +4,13 @@ using System.Collections.Generic;
 using System.Collections;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Graphics;
-using LootGrinder.Mathematics;
 using LootGrinder.Logic.Monsters;
 using LootGrinder.Logic.Tasklets;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Tasklets.Tasks;
 using LootGrinder.Logic.Spells;
 using LootGrinder.Utility;
-using LootGrinder.Logic.GameStates;
 using LootGrinder.Logic;
 
 namespace LootGrinder.Logic.Items

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using LootGrinder.Graphics.Animations;
-using LootGrinder.Graphics.Animations.BattleAnimations;
 using System.Xml.Serialization;
 using LootGrinder.Logic.Spells;
 using LootGrinder.Logic.Monsters;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
-using LootGrinder.Logic.Items.Armor;
-using LootGrinder.Logic.Items.Weapon;
+using static LootGrinder.Logic.Items.Armor;
+using static LootGrinder.Logic.Items.Weapon;
 using LootGrinder.Logic.Jobs.Abilities;
 
 namespace LootGrinder.Logic.Jobs

@@ -1,4 +1,4 @@
-using LootGrinder.Logic.Items.Weapon;
+using static LootGrinder.Logic.Items.Weapon;
 using LootGrinder.Graphics.Effects;
 
 namespace LootGrinder.Logic.Spells

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 using LootGrinder.Logic;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Items;
-using LootGrinder.Logic.Items.ItemTypes;
+using static LootGrinder.Logic.Items.ItemTypes;
 using LootGrinder.Logic.Jobs;
 using LootGrinder.Logic.Monsters;
 using LootGrinder.Logic.Spells;
@@ -181,7 +181,7 @@ namespace LootGrinder.Graphics.UI.Screens
 
         public void DrawParty(GameTime gameTime, SpriteBatch spriteBatch, ref Color alpha)
         {
-            if(this.currentSubSubScreen == SubSubScreen.PARTY)
+            if(this.currentSubSubScreen == SubSubScreen.NONE)
             {
                 // Box600x340
                 spriteBatch.Draw(
@@ -305,7 +305,7 @@ namespace LootGrinder.Graphics.UI.Screens
                         alpha
                     );
 
-                    if (hero.CurrentJobType != JobType.JOBLESS)
+                    if (hero.CurrentJobType != JobType.NONE)
                     {
                         Job job = hero.CurrentJob;
                         tempPosition = new Vector2(50, -40) + position;

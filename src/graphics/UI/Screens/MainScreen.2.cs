@@ -359,14 +359,14 @@ namespace LootGrinder.Graphics.UI.Screens {
                 {
                     Weapon sW = sItem as Weapon;
                     List<Weapon.WeaponType> weapons = new List<Weapon.WeaponType>();
-                    if(hero.CurrentJobType != JobType.EMPTY)
+                    if(hero.CurrentJobType != JobType.NONE)
                         weapons.AddRange(hero.CurrentJob.EquipableWeapons);
                     if (hero.Ability1 is JobAbilityEquippable)
                         weapons.AddRange(((JobAbilityEquippable)hero.Ability1).EquippableWeapons);
                     if (hero.Ability2 is JobAbilityEquippable)
                         weapons.AddRange(((JobAbilityEquippable)hero.Ability2).EquippableWeapons);
 
-                    if (hero.CurrentJobType == JobType.EMPTY || weapons.Contains(sW.WeaponCat))
+                    if (hero.CurrentJobType == JobType.NONE || weapons.Contains(sW.WeaponCat))
                     {
                         if (hero.GetSprite().CurrentAnimation == null || hero.GetSprite().CurrentAnimation.AnimType != AnimationType.VICTORY)
                         {
@@ -430,14 +430,14 @@ namespace LootGrinder.Graphics.UI.Screens {
                     Armor sA = sItem as Armor;
 
                     List<Armor.ArmorType> armor = new List<Armor.ArmorType>();
-                    if (hero.CurrentJobType != JobType.EMPTY)
+                    if (hero.CurrentJobType != JobType.NONE)
                         armor.AddRange(hero.CurrentJob.EquipableArmor);
                     if (hero.Ability1 is JobAbilityEquippable)
                         armor.AddRange(((JobAbilityEquippable)hero.Ability1).EquippableArmor);
                     if (hero.Ability2 is JobAbilityEquippable)
                         armor.AddRange(((JobAbilityEquippable)hero.Ability2).EquippableArmor);
 
-                    if (hero.CurrentJobType == JobType.EMPTY || armor.Contains(sA.ArmorCat))
+                    if (hero.CurrentJobType == JobType.NONE || armor.Contains(sA.ArmorCat))
                     {
                         if (hero.GetSprite().CurrentAnimation == null || hero.GetSprite().CurrentAnimation.AnimType != AnimationType.VICTORY)
                         {

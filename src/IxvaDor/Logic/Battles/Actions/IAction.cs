@@ -1,5 +1,3 @@
-using LootGrinder.Logic.Controller;
-using LootGrinder.Logic.Components;
 using Microsoft.Xna.Framework;
 using LootGrinder.Logic.Actors;
 

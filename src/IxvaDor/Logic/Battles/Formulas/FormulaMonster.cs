@@ -1,5 +1,3 @@
-using Method = LootGrinder.Logic.GameObjs.Scripts.FormulaMethod;
-using LootGrinder.Logic.GameObjs;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Graphics.Animations;
 using LootGrinder.Logic.Monsters;

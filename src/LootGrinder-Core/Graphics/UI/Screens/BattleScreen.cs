@@ -1519,7 +1519,7 @@ namespace LootGrinder.Graphics.UI.Screens
 		protected override void LoadAudio()
 		{
 			string songName = "";
-			if ((worldType == WorldTypes.CAVERN) || (worldType == WorldTypes.FIELD) || (worldType == WorldTypes.MOUNTAIN) ||
+			if ((worldType == WorldTypes.CAVE) || (worldType == WorldTypes.FIELD) || (worldType == WorldTypes.MOUNTAIN) ||
 				(worldType == WorldTypes.FOREST) || (worldType == WorldTypes.DESERT))
 			{
 				songName = "battle" + UtilityMath.RandomInt(1, 4);

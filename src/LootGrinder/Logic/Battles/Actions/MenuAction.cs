@@ -1,13 +1,8 @@
 using Microsoft.Xna.Framework;
 
-using LootGrinder.Support;
 
-using LootGrinder.Logic.Inventory;
 using LootGrinder.Logic.Items;
-using LootGrinder.Logic.States;
-using LootGrinder.Logic.PartyMembers;
 using LootGrinder.Logic.Spells;
-using LootGrinder.Logic.Spells.SpellChecking;
 using LootGrinder.Logic.Events;
 using LootGrinder.Logic.Actors;
 

@@ -5,13 +5,11 @@ using LootGrinder.Logic.Battles;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Graphics.Animations;
 using System.Collections.Generic;
-using LootGrinder.Graphics.Animations.BattleAnimations;
 using LootGrinder.Logic.Tasklets.Tasks;
 using Microsoft.Xna.Framework.Graphics;
 using LootGrinder.Logic.Monsters;
 using LootGrinder.Logic.Spells;
 using System.Xml.Serialization;
-using LootGrinder.Screens;
 
 namespace LootGrinder.Logic.Jobs.Abilities
 {

@@ -7,7 +7,7 @@ using LootGrinder.Graphics.Effects;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Battles.Actions.HeroActions;
 using LootGrinder.Logic.Battles;
-using LootGrinder.Logic.Items.Weapon;
+using static LootGrinder.Logic.Items.Weapon;
 
 namespace LootGrinder.Logic.Jobs.Abilities
 {

@@ -5,7 +5,6 @@ using LootGrinder.Logic.Battles;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Graphics.Animations;
 using System.Collections.Generic;
-using LootGrinder.Graphics.Animations.BattleAnimations;
 using LootGrinder.Logic.Tasklets.Tasks;
 
 namespace LootGrinder.Logic.Jobs.Abilities

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using LootGrinder.Logic.Jobs.Abilities;
-using LootGrinder.Logic.Items.Armor;
-using LootGrinder.Logic.Items.Weapon;
+using static LootGrinder.Logic.Items.Armor;
+using static LootGrinder.Logic.Items.Weapon;
 
 namespace LootGrinder.Logic.Jobs
 {

@@ -1,7 +1,6 @@
-using LootGrinder.Logic.Items.Armor;
-using LootGrinder.Logic.Items.Weapon;
+using static LootGrinder.Logic.Items.Armor;
+using static LootGrinder.Logic.Items.Weapon;
 using LootGrinder.Logic.Jobs.Abilities;
-using LootGrinder.Logic.Jobs.Requirements;
 using System.Collections.Generic;
 
 namespace LootGrinder.Logic.Jobs

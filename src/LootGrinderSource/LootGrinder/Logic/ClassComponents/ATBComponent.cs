@@ -50,7 +50,7 @@ namespace LootGrinder.Logic.ClassComponents
                 return;
 
             // do not allow atb actions when the hero is completing the MenuAction
-            if (UIManager.Instance.CurrentScreen is BattleScreen && (UIManager.Instance.CurrentScreen as BattleScreen).CurrentSubScreen != BattleScreenSubType.NONE)
+            if (UIManager.Instance.CurrentScreen is BattleScreen && (UIManager.Instance.CurrentScreen as BattleScreen).CurrentSubScreen != BattleScreen.SubScreen.NONE)
                 return;
 
             position += 1;

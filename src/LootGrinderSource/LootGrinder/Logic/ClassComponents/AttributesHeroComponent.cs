@@ -1,10 +1,9 @@
 using Microsoft.Xna.Framework;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Jobs;
-using LootGrinder.Logic.Jobs.Classes;
 using LootGrinder.Logic.Items;
 using LootGrinder.Logic.Spells;
-using LootGrinder.Logic.Items.Weapon;
+using static LootGrinder.Logic.Items.Weapon;
 
 namespace LootGrinder.Logic.ClassComponents
 {
@@ -153,7 +152,7 @@ namespace LootGrinder.Logic.ClassComponents
             if (delta <= 0 && owner.GetStatus().HasSleep)
             {
                 owner.GetStatus().RemoveStatus(StatusType.SLEEP);
-                owner.GetSprite().PlayAnimation(new LootGrinder.Graphics.Animations.Animation(LootGrinder.Graphics.Animations.AnimationType.NORMAL));
+                owner.GetSprite().PlayAnimation(new LootGrinder.Graphics.Animations.Animation(LootGrinder.Graphics.Animations.AnimationType.NORMAL, new LootGrinder.Graphics.Animations.Animation.AnimationHelper()));
                 (owner as LootGrinder.Logic.Actors.HeroActor).SetIdleAnimation();
             }
 

@@ -28,7 +28,7 @@ namespace LootGrinder.Graphics.UI.Screens
                 h.GetPosition().Position = new Vector2(-200, -200);
 
             //Drawing hero selection
-            if (currentSubSubScreen == SubSubScreen.INFO)
+            if (currentSubSubScreen == SubSubScreen.NONE)
             {
                 //Drawing background
                 spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(40, 40), new Rectangle(0, 67, 600, 350), alpha);

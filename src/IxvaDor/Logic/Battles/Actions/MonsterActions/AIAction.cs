@@ -1,7 +1,6 @@
 using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Battles;
 using LootGrinder.Logic.Battles.Actions;
-using LootGrinder.Logic.Controller;
 using LootGrinder.Logic.Battles.Actions.MonsterActions;
 using Microsoft.Xna.Framework;
 

@@ -4,7 +4,7 @@ using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Tasklets;
 using LootGrinder.Logic.Tasklets.Tasks;
 using LootGrinder.Graphics.Animations;
-using LootGrinder.Graphics.Animations.Animation;
+using static LootGrinder.Graphics.Animations.Animation;
 
 namespace LootGrinder.Logic.Battles.Actions.MonsterActions
 {

@@ -8,11 +8,9 @@ using LootGrinder.Logic.Battles.Actions;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Utility;
 using LootGrinder.Logic.Spells;
-using LootGrinder.Logic.Battles.Actions.PlayerActions;
-using LootGrinder.Graphics.Animations.Animation;
+using static LootGrinder.Graphics.Animations.Animation;
 using LootGrinder.Logic.Tasklets.Tasks;
 using LootGrinder.Graphics.Animations;
-using LootGrinder.Logic.StatusEffects;
 
 namespace LootGrinder.Logic.Battles.Actions.MonsterActions
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using LootGrinder.Logic.Areas;
 using LootGrinder.Logic.Actors;
 using System.IO;
 using Microsoft.Xna.Framework;

@@ -1,10 +1,7 @@
 using System.Linq;
 using LootGrinder.Logic.Actors;
-using LootGrinder.Logic.Tasklets.Paths;
-using LootGrinder.Logic.PathFinding;
 using Microsoft.Xna.Framework;
 using System.IO;
-using LootGrinder.Logic.GameBoards;
 using LootGrinder.Logic.Audio;
 
 namespace LootGrinder.Logic.Tasklets.Tasks

@@ -1,6 +1,6 @@
 using LootGrinder.Logic.Actors;
 using LootGrinder.Graphics.Effects;
-using LootGrinder.Logic.Items.Weapon;
+using static LootGrinder.Logic.Items.Weapon;
 
 namespace LootGrinder.Logic.Jobs.Abilities
 {

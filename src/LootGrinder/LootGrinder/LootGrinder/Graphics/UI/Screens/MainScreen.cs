@@ -2,19 +2,11 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using EasyStorage;
 using LootGrinder.Logic;
-using LootGrinder.Logic.Battle;
 using LootGrinder.Graphics.UI.Screens;
 using LootGrinder.Graphics.UI.Widgets;
-using LootGrinder.Logic.Shops;
-using LootGrinder.Logic.Buff;
-using LootGrinder.Logic.Effects.Particles;
-using LootGrinder.Logic.Util;
 using LootGrinder.Logic.Actors;
-using LootGrinder.Logic.Quests;
 using LootGrinder.Logic.Jobs;
-using LootGrinder.Logic.Inventory;
 using Microsoft.Xna.Framework.Input.Touch;
-using Microsoft.Xna.Framework.Storage;
 using Microsoft.Xna.Framework.Media;
 
 namespace LootGrinder.Graphics.UI.Screens
@@ -61,7 +53,7 @@ namespace LootGrinder.Graphics.UI.Screens
 						drawPosition = new Vector2(50, -65) + position;
 						UIManager.Instance.DrawTextWithShadow(spriteBatch, "MP " + hero.GetAttributeHero().CurrentMagicPoints + " / " + hero.GetAttributeHero().EffectiveMaxMagicPoints, drawPosition, FontType.DEFAULT, alpha);
 						
-						if (hero.CurrentJobType != JobType.None)
+						if (hero.CurrentJobType != JobType.NONE)
 						{
 							Job job = hero.CurrentJob;
 							

@@ -5,7 +5,7 @@ using LootGrinder.Logic.Jobs.Abilities;
 using LootGrinder.Logic.Spells;
 using LootGrinder.Graphics.Animations;
 using LootGrinder.Graphics.Effects;
-using LootGrinder.Logic.Items.Weapon;
+using static LootGrinder.Logic.Items.Weapon;
 
 namespace LootGrinder.Logic.Battles.Actions.MonsterActions
 {
@@ -27,8 +27,8 @@ namespace LootGrinder.Logic.Battles.Actions.MonsterActions
             targets.Add(target);
 
             List<IActionTrigger> triggers = new List<IActionTrigger>();
-            triggers.Add(new AnimationTrigger(AnimationType.MONSTER_FLASH));
-            triggers.Add(new AttackTrigger(FightAction.DAMAGE_FORMULA, monster, targets));
+            triggers.Add(new AnimationTrigger(AnimationType.MONSTER_FLASH, new Animation.AnimationHelper(), AnimationTrigger.AnimationInsertionType.PLAY));
+            triggers.Add(new AttackTrigger(FightAction.DAMAGE_FORMULA, monster, targets, null));
             triggers.Add(new ResetATBTrigger());
             triggers.Add(new CompleteTrigger());
 

@@ -4,9 +4,7 @@ using System.IO;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Spells;
 using LootGrinder.Logic.Monsters;
-using LootGrinder.Logic.Inventory;
 using LootGrinder.Logic.Events;
-using LootGrinder.Logic.StateMachine;
 
 namespace LootGrinder.Logic.ClassComponents
 {

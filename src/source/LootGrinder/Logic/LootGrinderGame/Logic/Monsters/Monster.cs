@@ -5,9 +5,9 @@ using Microsoft.Xna.Framework.Content;
 using LootGrinder.Graphics.Animations;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Battles.Actions.MonsterActions;
-using LootGrinder.Logic.Items.Weapon;
+using static LootGrinder.Logic.Items.Weapon;
 using LootGrinder.Logic.Spells;
-using LootGrinder.Utility.UtilityCollection;
+using static LootGrinder.Utility.UtilityCollection;
 
 namespace LootGrinder.Logic.Monsters
 {

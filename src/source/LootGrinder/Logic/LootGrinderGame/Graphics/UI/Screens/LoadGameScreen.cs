@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using LootGrinder.Graphics.Animations;
-using LootGrinder.Graphics.Rendering;
 using LootGrinder.Graphics.UI.Widgets;
 using LootGrinder.Logic;
 using LootGrinder.Logic.Actors;
@@ -126,7 +125,7 @@ namespace LootGrinder.Graphics.UI.Screens
                 text = "MP " + hero.GetAttributeHero().CurrentMagicPoints + " / " + hero.GetAttributeHero().EffectiveMaxMagicPoints;
                 UIManager.Instance.DrawTextWithShadow(spriteBatch, text, textPos, FontType.DEFAULT, color);
 
-                if(hero.CurrentJobType != JobTypes.JobType.NONE)
+                if(hero.CurrentJobType != JobType.NONE)
                 {
                     Job job = hero.CurrentJob;
 

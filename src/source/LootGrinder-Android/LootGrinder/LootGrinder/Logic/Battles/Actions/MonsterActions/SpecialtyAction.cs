@@ -2,18 +2,14 @@ using System.Collections.Generic;
 
 using Microsoft.Xna.Framework.Graphics;
 
-using LootGrinder.Screens;
 using LootGrinder.Graphics.Animations;
 
-using LootGrinder.Logic.Menus;
 using LootGrinder.Logic.Spells;
 using LootGrinder.Logic.Monsters;
 using LootGrinder.Logic.Actors;
-using LootGrinder.Logic.Inventory;
 using LootGrinder.Logic.Tasklets;
 using LootGrinder.Logic.Tasklets.Tasks;
 
-using LootGrinder.Support;
 
 
 

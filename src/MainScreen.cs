@@ -43,32 +43,7 @@ namespace LootGrinder.Graphics.UI.Screens
 
             if (inputTimer <= 0)
             {
-                #region back button
-
-                if (gamepadstate.Buttons.Back == ButtonState.Pressed)
-                {
-                    inputTimer = INPUT_TIMER_INTERVAL;
-                    SoundManager.Instance.PlaySound("select");
-                    switch (currentSubScreen)
-                    {
-                        case SubScreen.ITEMS:
-                        case SubScreen.PARTY:
-                        case SubScreen.SAVE:
-                        case SubScreen.QUIT:
-                            ChangeSubScreen(SubScreen.MAIN);
-                            break;
-                        case SubScreen.INFO:
-                            if (currentSubSubScreen == SubSubScreen.NONE)
-                                ChangeSubScreen(SubScreen.MAIN);
-                            else
-                                currentSubSubScreen = SubSubScreen.NONE;
-
-                            break;
-                    }
-                }
-
-                #endregion
-                
+                // Back is handled with B by each sub-screen below (handling it here too sent ITEMS/PARTY/SAVE on to QUIT)
                 #region menus
 
 
@@ -335,9 +310,9 @@ namespace LootGrinder.Graphics.UI.Screens
                     if (gamepadstate.Buttons.A == ButtonState.Pressed)
                     {
                         int cost = WorldMap.InnCost();
-                        cost = Math.Min(700, Math.Max(100, cost));
 
-                        if (cost > 0 && Player.Instance.Gold >= cost)
+                        // a rested party (cost 0: "No need to rest", Yes greyed) pays nothing; else the charge is 100..700
+                        if (cost > 0 && Player.Instance.Gold >= Math.Min(700, Math.Max(100, cost)))
                         {
                             inputTimer = INPUT_TIMER_INTERVAL;
 

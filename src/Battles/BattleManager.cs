@@ -171,6 +171,8 @@ namespace LootGrinder.Logic.Battles
             Enabled = false;
             Ending = false;
             Ended = false;
+            BlockingMajor = false;
+            BlockingMinor = false;
 
             foreach (HeroActor hero in Player.Instance.Heroes)
             {

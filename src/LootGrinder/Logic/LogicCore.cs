@@ -259,7 +259,7 @@ namespace LootGrinder.Logic
                         {
                             while (reader.BaseStream.Position < reader.BaseStream.Length)
                             {
-                                Player.Instance.ChangeGold(reader.ReadInt32());
+                                Player.Instance.ChangeGold(reader.ReadInt32() - Player.Instance.Gold);
                                 Player.Instance.LootChance = reader.ReadInt32();
                                 Player.Instance.Sound = reader.ReadBoolean();
                                 string f = reader.ReadString();
@@ -282,6 +282,9 @@ namespace LootGrinder.Logic
                     {
                         using (BinaryReader reader = new BinaryReader(stream))
                         {
+                            Player.Instance.Inventory.Items.Clear();
+                            Player.Instance.Inventory.Spells.Clear();
+                            Player.Instance.Inventory.Jobs.Clear();
                             while (reader.BaseStream.Position < reader.BaseStream.Length)
                             {
                                 Player.Instance.Inventory.Read(reader);

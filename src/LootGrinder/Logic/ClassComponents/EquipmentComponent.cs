@@ -131,6 +131,8 @@ namespace LootGrinder.Logic.ClassComponents
         public void Read(BinaryReader reader)
         {
             totalWeight = reader.ReadInt32();
+            this.rightHand = this.leftHand = null;
+            this.headGear = this.body = this.accessory = null;
 
             String toRead = reader.ReadString();
             if (toRead != "none" )

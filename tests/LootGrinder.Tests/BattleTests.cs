@@ -217,7 +217,18 @@ namespace LootGrinder.Tests
         [Fact]
         public void EveryMonsterAIActionInTheDataHitsTheParty()
         {
-            StartBattle(null, true, true);
+            // in the battle, a monster's gauge fills and its AI strikes a hero (x4: back-row heroes halve the hit)
+            StartBattle(null, true, false);
+            foreach (MonsterActor m in BattleManager.Instance.Monsters)
+                m.GetAttributeMonster().AttackMultiplier = 4;
+            Assert.True(game.RunUntil(() => Player.Instance.Heroes.Any(h =>
+                h.GetAttributeHero().CurrentHitPoints < h.GetAttributeHero().EffectiveMaxHitPoints), 400), "no monster struck");
+
+            // each kind of AI action the monster files use, from a monster that has it, on the party
+            foreach (MonsterActor m in BattleManager.Instance.Monsters)
+                m.GetStatus().InflictStatus(StatusType.SLEEP, 0);
+            Settle();
+            game.Frames(60); // a blow under way lands
             Type[] kinds = { typeof(FightAction), typeof(SpecialtyAction), typeof(SpellAction), typeof(GoblinPunchAction) };
             foreach (Type kind in kinds)
             {
@@ -304,10 +315,13 @@ namespace LootGrinder.Tests
             Assert.True(game.RunUntil(() => UIManager.Instance.CurrentScreen is MainScreen, 100));
             setup?.Invoke();
 
-            // MAIN -> Grind -> Field, as a player goes (MAIN ignores input for its first 1200 ms)
+            // MAIN -> Grind, then Field (the Grind cursor remembers the last area, so the battle is asked for directly).
+            // MAIN ignores input for its first 1200 ms; its MAIN tiles place the heroes when drawn, so their
+            // 800 ms fade ends before the battle places them.
             game.Frames(15);
             game.Press(Buttons.A);
-            game.Press(Buttons.A);
+            game.Frames(30);
+            UIManager.Instance.ChangeScreen(ScreenType.BATTLE, WorldTypes.FIELD);
             BattleScreen battle = Assert.IsType<BattleScreen>(UIManager.Instance.CurrentScreen);
             Assert.Equal(WorldTypes.FIELD, BattleManager.Instance.WorldType);
             Assert.True(game.RunUntil(() => BattleManager.Instance.Enabled, 100));

@@ -289,8 +289,9 @@ namespace LootGrinder.Tests
             UIManager.Instance.ChangeScreen(ScreenType.NEWGAME);
             Assert.True(game.RunUntil(() => UIManager.Instance.CurrentScreen is MainScreen, 100));
             game.Frames(15);
-            game.Press(Buttons.A);
-            game.Press(Buttons.A);
+            game.Press(Buttons.A); // Grind (MAIN ignores input for its first 1200 ms)
+            game.Frames(30);       // the MAIN tiles' fade, which places the heroes, ends
+            UIManager.Instance.ChangeScreen(ScreenType.BATTLE, WorldTypes.FIELD);
             Assert.IsType<BattleScreen>(UIManager.Instance.CurrentScreen);
             Assert.True(game.RunUntil(() => BattleManager.Instance.Enabled, 100));
             foreach (MonsterActor m in BattleManager.Instance.Monsters)

@@ -267,7 +267,7 @@ namespace LootGrinder.Tests
             Console.SetOut(log);
             try
             {
-                // The placeholder songs are 50 ms long. Fading one that loops out races with its restart (SoundManager
+                // The placeholder songs are 1 s long. Fading one that loops out races with its restart (SoundManager
                 // drops the fade, and the next song stays queued, when it finds the song between two loops), so the
                 // song is stopped before each screen change. MAIN and the battle loop their songs; the others end at once.
                 SoundManager.Instance.StopSong();

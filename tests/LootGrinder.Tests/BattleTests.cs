@@ -43,7 +43,7 @@ namespace LootGrinder.Tests
         [Fact]
         public void AttackFromActionMenuDamagesMonsterWithItsEffect()
         {
-            BattleScreen battle = StartBattle(null, false, true); // monsters asleep: only the heroes' blows land
+            BattleScreen battle = game.StartFieldBattle(null, false, true); // monsters asleep: only the heroes' blows land
 
             // the gauges fill from their reset position and the first ready hero's menu opens
             Assert.True(game.RunUntil(() => battle.CurrentReadyHero != null, 300));
@@ -54,7 +54,7 @@ namespace LootGrinder.Tests
             {
                 Assert.True(game.RunUntil(() => battle.CurrentReadyHero != null, 300));
                 HeroActor hero = battle.CurrentReadyHero;
-                Weapon weapon = HandWeapon(hero);
+                Weapon weapon = GameFixture.HandWeapon(hero);
                 int before = MonstersHitPoints();
 
                 game.Press(Buttons.A); // Attack
@@ -78,7 +78,7 @@ namespace LootGrinder.Tests
         [Fact]
         public void PotionFromItemsMenuHealsTheTargetHero()
         {
-            BattleScreen battle = StartBattle(null, true, true);
+            BattleScreen battle = game.StartFieldBattle(null, true, true);
             HeroActor target = Player.Instance.Heroes[0];
             target.GetAttributeHero().CurrentHitPoints = 5;
             Consumable potion = ItemTypes.GetConsumable("small potion");
@@ -103,7 +103,7 @@ namespace LootGrinder.Tests
         {
             Spell cure = SpellBook.GetSpell("Cure");
             Spell fire = SpellBook.GetSpell("Fire");
-            BattleScreen battle = StartBattle(() =>
+            BattleScreen battle = game.StartFieldBattle(() =>
             {
                 foreach (HeroActor h in Player.Instance.Heroes)
                 {
@@ -157,7 +157,7 @@ namespace LootGrinder.Tests
         [Fact]
         public void PauseFreezesTheBattleAndStartResumesIt()
         {
-            BattleScreen battle = StartBattle(null, false, false);
+            BattleScreen battle = game.StartFieldBattle(null, false, false);
             game.Frames(5);
 
             game.Press(Buttons.Start);
@@ -177,7 +177,7 @@ namespace LootGrinder.Tests
         [Fact]
         public void DefendIsTakenAndRunIsRefusedOrStartsTheEscape()
         {
-            BattleScreen battle = StartBattle(null, true, false);
+            BattleScreen battle = game.StartFieldBattle(null, true, false);
             Formation formation = BattleManager.Instance.Formation;
             byte toEscape = formation.ToEscape;
             try
@@ -218,7 +218,7 @@ namespace LootGrinder.Tests
         public void EveryMonsterAIActionInTheDataHitsTheParty()
         {
             // in the battle, a monster's gauge fills and its AI strikes a hero (x4: back-row heroes halve the hit)
-            StartBattle(null, true, false);
+            game.StartFieldBattle(null, true, false);
             foreach (MonsterActor m in BattleManager.Instance.Monsters)
                 m.GetAttributeMonster().AttackMultiplier = 4;
             Assert.True(game.RunUntil(() => Player.Instance.Heroes.Any(h =>
@@ -227,7 +227,7 @@ namespace LootGrinder.Tests
             // each kind of AI action the monster files use, from a monster that has it, on the party
             foreach (MonsterActor m in BattleManager.Instance.Monsters)
                 m.GetStatus().InflictStatus(StatusType.SLEEP, 0);
-            Settle();
+            game.Settle();
             game.Frames(60); // a blow under way lands
             Type[] kinds = { typeof(FightAction), typeof(SpecialtyAction), typeof(SpellAction), typeof(GoblinPunchAction) };
             foreach (Type kind in kinds)
@@ -247,7 +247,7 @@ namespace LootGrinder.Tests
                         Assert.NotNull(triggers);
                         AttackTrigger attack = triggers.OfType<AttackTrigger>().Single();
                         attack.Perform();
-                        Settle();
+                        game.Settle();
                         hurt = Player.Instance.Heroes.Any(h => h.GetAttributeHero().CurrentHitPoints < h.GetAttributeHero().EffectiveMaxHitPoints);
                     }
                     Assert.True(hurt, kind.Name + " of " + monster.Name + " never hurt a hero");
@@ -271,7 +271,7 @@ namespace LootGrinder.Tests
                 // drops the fade, and the next song stays queued, when it finds the song between two loops), so the
                 // song is stopped before each screen change. MAIN and the battle loop their songs; the others end at once.
                 SoundManager.Instance.StopSong();
-                BattleScreen battle = StartBattle(() =>
+                BattleScreen battle = game.StartFieldBattle(() =>
                 {
                     Assert.True(game.RunUntil(() => SoundManager.Instance.CurrentSong == "main" && SoundManager.Instance.IsSongActive, 150));
                     SoundManager.Instance.StopSong();
@@ -304,50 +304,9 @@ namespace LootGrinder.Tests
             }
         }
 
-        /// <summary>
-        /// A fresh party (FirstTimer kit, 5 small potions) from NEWGAME, then a Field battle until it is enabled;
-        /// optionally with full gauges (a hero is ready at once) and sleeping monsters (they do not act).
-        /// </summary>
-        private BattleScreen StartBattle(Action setup, bool fullGauges, bool sleepingMonsters)
-        {
-            LogicCore.Instance.LoadCharacters();
-            UIManager.Instance.ChangeScreen(ScreenType.NEWGAME);
-            Assert.True(game.RunUntil(() => UIManager.Instance.CurrentScreen is MainScreen, 100));
-            setup?.Invoke();
-
-            // MAIN -> Grind, then Field (the Grind cursor remembers the last area, so the battle is asked for directly).
-            // MAIN ignores input for its first 1200 ms; its MAIN tiles place the heroes when drawn, so their
-            // 800 ms fade ends before the battle places them.
-            game.Frames(15);
-            game.Press(Buttons.A);
-            game.Frames(30);
-            UIManager.Instance.ChangeScreen(ScreenType.BATTLE, WorldTypes.FIELD);
-            BattleScreen battle = Assert.IsType<BattleScreen>(UIManager.Instance.CurrentScreen);
-            Assert.Equal(WorldTypes.FIELD, BattleManager.Instance.WorldType);
-            Assert.True(game.RunUntil(() => BattleManager.Instance.Enabled, 100));
-
-            if (fullGauges)
-            {
-                foreach (HeroActor h in Player.Instance.Heroes)
-                    h.GetATB().Position = 250;
-            }
-            if (sleepingMonsters)
-            {
-                foreach (MonsterActor m in BattleManager.Instance.Monsters)
-                    m.GetStatus().InflictStatus(StatusType.SLEEP, 0);
-            }
-            return battle;
-        }
-
         private static int MonstersHitPoints()
         {
             return BattleManager.Instance.Monsters.Sum(m => (int)m.GetAttributeMonster().CurrentHitPoints);
-        }
-
-        /// <summary>Runs frames until the damage tasklets (delayed points bounces) are done.</summary>
-        private void Settle()
-        {
-            game.RunUntil(() => !TaskletManager.Instance.Tasklets.Any(t => t is TaskletPointsBounce || t is TaskletDelay), 150);
         }
 
         /// <summary>Live particles of one effect (ParticleManager keeps its effects private).</summary>
@@ -360,13 +319,6 @@ namespace LootGrinder.Tests
             PropertyInfo count = typeof(ProjectMercury.Emitter)
                 .GetProperty("ActiveParticlesCount", BindingFlags.NonPublic | BindingFlags.Instance);
             return effect.Emitters.Sum(e => (int)count.GetValue(e));
-        }
-
-        /// <summary>The hero's weapon (the hand that is not bare).</summary>
-        private static Weapon HandWeapon(HeroActor hero)
-        {
-            Weapon right = hero.GetEquipment().RightHand as Weapon;
-            return right != null && right.WeaponCat != Weapon.WeaponType.EMPTY ? right : (Weapon)hero.GetEquipment().LeftHand;
         }
     }
 }

@@ -38,20 +38,20 @@ namespace LootGrinder.Tests
         [Fact]
         public void KitWeaponsHitAMonsterForASaneAmount()
         {
-            StartQuietBattle();
+            game.StartFieldBattle(null, false, true);
             MonsterActor wolf = Monster("wolf", FormationPositions.FRONT);
             try
             {
                 foreach (HeroActor hero in Player.Instance.Heroes) // staff, gladius, shiv, rod: formulas 52, 49, 50, 59
                 {
-                    Weapon weapon = HandWeapon(hero);
+                    Weapon weapon = GameFixture.HandWeapon(hero);
                     int damage = 0;
                     for (int attempt = 0; attempt < 10 && damage == 0; attempt++) // a miss or a zero roll may happen
                     {
                         wolf.GetStatus().InflictStatus(StatusType.SLEEP, 0); // no evasion
                         int before = wolf.GetAttributeMonster().CurrentHitPoints;
                         DamageFormulator.GenerateFormula(weapon.DamageFormula, weapon).Perform(hero, wolf);
-                        Settle();
+                        Assert.True(game.Settle());
                         damage = before - wolf.GetAttributeMonster().CurrentHitPoints;
                     }
                     Assert.InRange(damage, 1, 4 * weapon.Attack);
@@ -66,7 +66,7 @@ namespace LootGrinder.Tests
         [Fact]
         public void MonsterHitIsHalvedByDefendOrArmorAndStoppedByImagesAndShields()
         {
-            StartQuietBattle();
+            game.StartFieldBattle(null, false, true);
             HeroActor hero = Player.Instance.Heroes[1]; // front row, no shield
             MonsterActor slime = Monster("slime", FormationPositions.FRONT); // level 1, attack 5: hits for exactly 6 - defense
             slime.GetAttributeMonster().AttackMultiplier = 4;
@@ -104,7 +104,7 @@ namespace LootGrinder.Tests
         [Fact]
         public void HealingFormulasHealAndCapAtMax()
         {
-            StartQuietBattle();
+            game.StartFieldBattle(null, false, true);
             HeroActor healer = Player.Instance.Heroes[0];
             HeroActor hero = Player.Instance.Heroes[1];
             var attributes = hero.GetAttributeHero();
@@ -142,7 +142,7 @@ namespace LootGrinder.Tests
         [Fact]
         public void SpellsSetStatusesAndHitElementalWeaknessHarder()
         {
-            StartQuietBattle();
+            game.StartFieldBattle(null, false, true);
             HeroActor caster = Player.Instance.Heroes[0];
             HeroActor hero = Player.Instance.Heroes[1];
             MonsterActor wolf = Monster("wolf", FormationPositions.FRONT);
@@ -181,7 +181,7 @@ namespace LootGrinder.Tests
         [Fact]
         public void StealTakesTheMonstersItemOnceAndFindsNothingOnOthers()
         {
-            StartQuietBattle();
+            game.StartFieldBattle(null, false, true);
             HeroActor thief = Player.Instance.Heroes[2];
             MonsterActor slime = Monster("slime", FormationPositions.FRONT); // steals: Small Potion
             MonsterActor wolf = Monster("wolf", FormationPositions.FRONT);   // nothing to steal
@@ -210,7 +210,7 @@ namespace LootGrinder.Tests
         [Fact]
         public void AttackCalculatorBranches()
         {
-            StartQuietBattle();
+            game.StartFieldBattle(null, false, true);
             HeroActor back = Player.Instance.Heroes[0];
             HeroActor front = Player.Instance.Heroes[1];
             MonsterActor wolf = Monster("wolf", FormationPositions.FRONT);
@@ -280,24 +280,6 @@ namespace LootGrinder.Tests
             }
         }
 
-        /// <summary>
-        /// A fresh party from NEWGAME, MAIN -> Grind -> Field, the battle enabled and its own monsters asleep.
-        /// </summary>
-        private void StartQuietBattle()
-        {
-            LogicCore.Instance.LoadCharacters();
-            UIManager.Instance.ChangeScreen(ScreenType.NEWGAME);
-            Assert.True(game.RunUntil(() => UIManager.Instance.CurrentScreen is MainScreen, 100));
-            game.Frames(15);
-            game.Press(Buttons.A); // Grind (MAIN ignores input for its first 1200 ms)
-            game.Frames(30);       // the MAIN tiles' fade, which places the heroes, ends
-            UIManager.Instance.ChangeScreen(ScreenType.BATTLE, WorldTypes.FIELD);
-            Assert.IsType<BattleScreen>(UIManager.Instance.CurrentScreen);
-            Assert.True(game.RunUntil(() => BattleManager.Instance.Enabled, 100));
-            foreach (MonsterActor m in BattleManager.Instance.Monsters)
-                m.GetStatus().InflictStatus(StatusType.SLEEP, 0);
-        }
-
         /// <summary>A monster from the data, outside the formation, with plenty of HP to measure hits.</summary>
         private static MonsterActor Monster(string name, FormationPositions row)
         {
@@ -320,7 +302,7 @@ namespace LootGrinder.Tests
                 if (asleep)
                     hero.GetStatus().InflictStatus(StatusType.SLEEP, 0);
                 DamageFormulator.GenerateFormula(1, null).Perform(monster, hero);
-                Settle();
+                Assert.True(game.Settle());
                 hero.GetStatus().RemoveStatus(StatusType.SLEEP);
                 damage = max - hero.GetAttributeHero().CurrentHitPoints;
             }
@@ -339,7 +321,7 @@ namespace LootGrinder.Tests
         {
             Spell s = SpellBook.GetSpell(spell);
             DamageFormulator.GenerateFormula(s.DamageFormula, new List<object> { s, 1 }).Perform(caster, target);
-            Settle();
+            Assert.True(game.Settle());
         }
 
         /// <summary>A spell or consumable's formula on a hero whose HP is set first.</summary>
@@ -348,20 +330,7 @@ namespace LootGrinder.Tests
             target.GetAttributeHero().CurrentHitPoints = hitPoints;
             short formula = spellOrItem is Spell ? ((Spell)spellOrItem).DamageFormula : ((Consumable)spellOrItem).DamageFormula;
             DamageFormulator.GenerateFormula(formula, new List<object> { spellOrItem, targetCount }).Perform(user, target);
-            Settle();
-        }
-
-        /// <summary>Runs frames until the points bounces (and the delays before them) have applied.</summary>
-        private void Settle()
-        {
-            Assert.True(game.RunUntil(() => !TaskletManager.Instance.Tasklets.Any(t => t is TaskletPointsBounce || t is TaskletDelay), 150));
-        }
-
-        /// <summary>The hero's weapon (the hand that is not bare).</summary>
-        private static Weapon HandWeapon(HeroActor hero)
-        {
-            Weapon right = hero.GetEquipment().RightHand as Weapon;
-            return right != null && right.WeaponCat != Weapon.WeaponType.EMPTY ? right : (Weapon)hero.GetEquipment().LeftHand;
+            Assert.True(game.Settle());
         }
     }
 }

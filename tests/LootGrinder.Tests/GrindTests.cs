@@ -285,9 +285,7 @@ namespace LootGrinder.Tests
                 UIManager.Instance.ChangeScreen(ScreenType.MAIN);
                 game.Frames(20);
             }
-            LogicCore.Instance.LoadCharacters();
-            UIManager.Instance.ChangeScreen(ScreenType.NEWGAME);
-            Assert.True(game.RunUntil(() => UIManager.Instance.CurrentScreen is MainScreen, 100));
+            game.NewGame();
             Assert.Equal(0, Player.Instance.Heroes.Sum(h => h.CurrentXP));
             WaitForMainInput();
         }

@@ -53,8 +53,7 @@ namespace LootGrinder.Tests
         {
             LogicCore.Instance.LoadCharacters();
             LogicCore.Instance.LoadMonsters();
-            UIManager.Instance.ChangeScreen(ScreenType.NEWGAME);
-            Assert.True(game.RunUntil(() => UIManager.Instance.CurrentScreen is MainScreen, 100));
+            game.NewGame();
             Assert.Equal(SubScreen.MAIN, Sub);
             Assert.Equal(0, Cursor);
         }

@@ -345,9 +345,7 @@ namespace LootGrinder.Tests
         {
             if (StorageDeviceManager.Instance.SaveDevice == null)
                 StorageDeviceManager.Instance.SaveDevice = StorageDeviceManager.Instance.SharedSaveDevice;
-            LogicCore.Instance.LoadCharacters();
-            UIManager.Instance.ChangeScreen(ScreenType.NEWGAME);
-            Assert.True(game.RunUntil(() => UIManager.Instance.CurrentScreen is MainScreen, 5));
+            game.NewGame(5);
         }
 
         /// <summary>Runs until MAIN's opening transition is over and it takes input.</summary>

@@ -100,6 +100,13 @@ namespace LootGrinder.Graphics.UI.Screens
             }
         }
 
+        /// <summary>Draws a line of text centred across the 800 px frame.</summary>
+        protected void DrawCentered(SpriteBatch spriteBatch, string text, float y, FontType font, Color color)
+        {
+            Vector2 size = UIManager.Instance.GetFont(font).MeasureString(text);
+            UIManager.Instance.DrawTextWithShadow(spriteBatch, text, new Vector2(400 - size.X / 2f, y), font, color);
+        }
+
         protected void SetCursorIndex(int index)
         {
             cursorIndex = index;

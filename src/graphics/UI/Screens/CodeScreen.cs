@@ -129,11 +129,5 @@ namespace LootGrinder.Graphics.UI.Screens
         {
             SoundManager.Instance.LoadSound("error", "Sounds/Interface/error", audioContent);
         }
-
-        private void DrawCentered(SpriteBatch spriteBatch, string text, float y, FontType font, Color color)
-        {
-            Vector2 size = UIManager.Instance.GetFont(font).MeasureString(text);
-            UIManager.Instance.DrawTextWithShadow(spriteBatch, text, new Vector2(400 - size.X / 2f, y), font, color);
-        }
     }
 }

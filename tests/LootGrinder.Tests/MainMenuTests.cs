@@ -192,20 +192,8 @@ namespace LootGrinder.Tests
             Pad(Buttons.DPadRight, Buttons.DPadRight, Buttons.A);
             Assert.Equal(SubScreen.SHOP, Sub);
 
-            // Weapons and Armor stalls list their goods
-            Pad(Buttons.A);
-            Assert.Equal(SubSubScreen.SHOP_WEAPONS, SubSub);
-            var goods = Field<List<Item>>("currentItems");
-            Assert.NotEmpty(goods);
-            Assert.All(goods, g => Assert.IsType<Weapon>(g));
-            Pad(Buttons.B, Buttons.DPadRight, Buttons.A);
-            Assert.Equal(SubSubScreen.SHOP_ARMOR, SubSub);
-            goods = Field<List<Item>>("currentItems");
-            Assert.NotEmpty(goods);
-            Assert.All(goods, g => Assert.IsType<Armor>(g));
-
-            // Magic: A on the first spell, A again buys it
-            Pad(Buttons.B, Buttons.DPadDown, Buttons.A);
+            // Magic first in this visit: A on the first spell, A again buys it
+            Pad(Buttons.DPadRight, Buttons.DPadDown, Buttons.A);
             Assert.Equal(SubSubScreen.SHOP_MAGIC, SubSub);
             Spell spell = Field<List<Spell>>("currentSpells")[0];
             Pad(Buttons.DPadDown, Buttons.A);
@@ -213,9 +201,30 @@ namespace LootGrinder.Tests
             Assert.Contains(spell, P.Inventory.Spells);
             Assert.Equal(500 - spell.BuyPrice, P.Gold);
 
+            // Sell from the Magic list: the SELL tab lists the inventory; the popup starts at all you hold; -1 then Accept sells all but one
+            Pad(Buttons.DPadUp, Buttons.DPadRight, Buttons.A);
+            Assert.False(Field<bool>("buying"));
+            Pad(Buttons.DPadDown, Buttons.A);
+            Assert.Equal(5, Field<short>("purchaseCount"));
+            Pad(Buttons.DPadLeft, Buttons.A, Buttons.DPadRight, Buttons.A);
+            Assert.Equal(1, Count("small potion"));
+            Assert.Equal(500 - spell.BuyPrice + 4 * potion.SellPrice, P.Gold);
+
+            // Armor and Weapons stalls list their goods
+            Pad(Buttons.B, Buttons.DPadUp, Buttons.A);
+            Assert.Equal(SubSubScreen.SHOP_ARMOR, SubSub);
+            var goods = Field<List<Item>>("currentItems");
+            Assert.NotEmpty(goods);
+            Assert.All(goods, g => Assert.IsType<Armor>(g));
+            Pad(Buttons.B, Buttons.DPadLeft, Buttons.A);
+            Assert.Equal(SubSubScreen.SHOP_WEAPONS, SubSub);
+            goods = Field<List<Item>>("currentItems");
+            Assert.NotEmpty(goods);
+            Assert.All(goods, g => Assert.IsType<Weapon>(g));
+
             // Items: first is the Small Potion; +1, +1, -1, Accept buys two
             P.ChangeGold(100 - P.Gold);
-            Pad(Buttons.B, Buttons.DPadLeft, Buttons.A);
+            Pad(Buttons.B, Buttons.DPadDown, Buttons.A);
             Assert.Equal(SubSubScreen.SHOP_ITEMS, SubSub);
             Pad(Buttons.DPadDown, Buttons.A);
             Assert.Equal(2, Cursor); // popup opens on Accept
@@ -224,7 +233,7 @@ namespace LootGrinder.Tests
             Pad(Buttons.DPadRight, Buttons.A, Buttons.A); // -1 twice stops at 1
             Assert.Equal(1, Field<short>("purchaseCount"));
             Pad(Buttons.DPadLeft, Buttons.A, Buttons.DPadLeft, Buttons.A); // +1, Accept
-            Assert.Equal(5 + 2, Count("small potion"));
+            Assert.Equal(1 + 2, Count("small potion"));
             Assert.Equal(100 - 2 * potion.BuyPrice, P.Gold);
 
             // the Tonic costs more than is left: refused
@@ -234,15 +243,7 @@ namespace LootGrinder.Tests
             Pad(Buttons.A);
             Assert.Equal(gold, P.Gold);
             Assert.Equal(0, Count("tonic"));
-
-            // Sell: the popup starts at all you hold; -1 then Accept sells all but one
-            Pad(Buttons.B, Buttons.DPadUp, Buttons.DPadUp, Buttons.DPadUp, Buttons.DPadUp, Buttons.DPadRight, Buttons.A);
-            Assert.False(Field<bool>("buying"));
-            Pad(Buttons.DPadDown, Buttons.A);
-            Assert.Equal(7, Field<short>("purchaseCount"));
-            Pad(Buttons.DPadLeft, Buttons.A, Buttons.DPadRight, Buttons.A);
-            Assert.Equal(1, Count("small potion"));
-            Assert.Equal(gold + 6 * potion.SellPrice, P.Gold);
+            Pad(Buttons.B);
 
             // B, B back to MAIN
             Pad(Buttons.B, Buttons.B);

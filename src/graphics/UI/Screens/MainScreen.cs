@@ -284,7 +284,7 @@ namespace LootGrinder.Graphics.UI.Screens
                         }
                         else
                         {
-                            if (!buying && currentItems.Count + 2 < cursorIndex)
+                            if (!buying && currentItems != null && currentItems.Count + 2 < cursorIndex)
                             {
                                 cursorIndex = 1;
                             }

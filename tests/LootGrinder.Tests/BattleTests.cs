@@ -267,15 +267,11 @@ namespace LootGrinder.Tests
             Console.SetOut(log);
             try
             {
-                // The placeholder songs are 1 s long. Fading one that loops out races with its restart (SoundManager
-                // drops the fade, and the next song stays queued, when it finds the song between two loops), so the
-                // song is stopped before each screen change. MAIN and the battle loop their songs; the others end at once.
-                SoundManager.Instance.StopSong();
+                // each screen change fades the playing song out; the next screen's song, queued meanwhile, plays once the
+                // old song is stopped before its content is unloaded
                 BattleScreen battle = game.StartFieldBattle(() =>
-                {
-                    Assert.True(game.RunUntil(() => SoundManager.Instance.CurrentSong == "main" && SoundManager.Instance.IsSongActive, 150));
-                    SoundManager.Instance.StopSong();
-                }, true, false);
+                    Assert.True(game.RunUntil(() => SoundManager.Instance.CurrentSong == "main" && SoundManager.Instance.IsSongActive, 150)),
+                    true, false);
                 Assert.True(game.RunUntil(() => SoundManager.Instance.CurrentSong == "battle" && SoundManager.Instance.IsSongActive, 150));
 
                 // an effect plays at once on a cursor move
@@ -290,7 +286,6 @@ namespace LootGrinder.Tests
                 string battleLog = log.ToString(); // leaving mid-fight, the battle runs 500 ms on with its sounds unloaded
                 Assert.DoesNotContain("not found", battleLog);
 
-                SoundManager.Instance.StopSong();
                 UIManager.Instance.ChangeScreen(ScreenType.GAMEOVER);
                 Assert.True(game.RunUntil(() => SoundManager.Instance.CurrentSong == "gameover", 150));
                 game.Frames(20);

@@ -47,6 +47,7 @@ namespace LootGrinder.Graphics.UI.Screens
         {
             try
             {
+                SoundManager.Instance.StopUnloadedSong();
                 UIManager.Instance.LastScreenSongContent.Unload();
             }
             catch(Exception ex)

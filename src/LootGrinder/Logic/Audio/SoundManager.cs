@@ -369,6 +369,22 @@ namespace LootGrinder.Logic.Audio
         }
 
         /// <summary>
+        /// Stops a song that is no longer among the loaded songs, before its content is unloaded,
+        /// and plays the queued song. (MonoGame breaks a song that is disposed while it plays.)
+        /// </summary>
+        public void StopUnloadedSong()
+        {
+            if (currentSong != null && !songs.ContainsValue(currentSong))
+            {
+                CancelFade(FadeCancelOptions.Source);
+                StopSong();
+
+                if (!String.IsNullOrEmpty(queuedSong))
+                    PlaySong(queuedSong, queuedLoop);
+            }
+        }
+
+        /// <summary>
         /// Fade the music to a targeted volume over the given duration
         /// </summary>
         /// <param name="targetVolume"></param>

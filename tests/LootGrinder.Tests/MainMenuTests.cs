@@ -243,10 +243,9 @@ namespace LootGrinder.Tests
             Pad(Buttons.A);
             Assert.Equal(gold, P.Gold);
             Assert.Equal(0, Count("tonic"));
-            Pad(Buttons.B);
 
-            // B, B back to MAIN
-            Pad(Buttons.B, Buttons.B);
+            // B closes the popup; B, B back to MAIN
+            Pad(Buttons.B, Buttons.B, Buttons.B);
             Assert.Equal(SubScreen.MAIN, Sub);
         }
 

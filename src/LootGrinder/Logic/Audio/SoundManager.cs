@@ -377,10 +377,23 @@ namespace LootGrinder.Logic.Audio
             if (currentSong != null && !songs.ContainsValue(currentSong))
             {
                 CancelFade(FadeCancelOptions.Source);
-                StopSong();
+                StopAndPlayQueuedSong();
+            }
+        }
 
-                if (!String.IsNullOrEmpty(queuedSong))
-                    PlaySong(queuedSong, queuedLoop);
+        /// <summary>
+        /// Ends a fade out: stops the current song and plays the queued song
+        /// </summary>
+        private void StopAndPlayQueuedSong()
+        {
+            StopSong();
+
+            // if this is a fade out, now play song
+            if (!String.IsNullOrEmpty(queuedSong))
+            {
+                PlaySong(queuedSong, queuedLoop);
+                queuedSong = null;
+                queuedLoop = false;
             }
         }
 
@@ -611,15 +624,7 @@ namespace LootGrinder.Logic.Audio
                         // set sound to target volume
                         if (fadeEffect.TargetVolume == 0.0f)
                         {
-                            StopSong();
-
-                            // if this is a fade out, now play song
-                            if (!String.IsNullOrEmpty(queuedSong))
-                            {
-                                PlaySong(queuedSong, queuedLoop);
-                                queuedSong = null;
-                                queuedLoop = false;
-                            }
+                            StopAndPlayQueuedSong();
                         }
 
                         MusicVolume = 1.0f;

@@ -910,7 +910,7 @@ namespace LootGrinder.Graphics.UI.Screens
                         #endregion
 
                         // select item
-                        if (currentItems.Count > selectedItem)
+                        if (currentItems.Count > cursorIndex)
                         {
                             selectedItem = cursorIndex;
                         }
@@ -1888,7 +1888,7 @@ namespace LootGrinder.Graphics.UI.Screens
                                 cursorIndex = 0;
                                 showItemInformation = false;
                             }
-                            else if (cursorIndex >= 3)
+                            else if (cursorIndex >= 4)
                             {
                                 inputTimer = INPUT_TIMER_INTERVAL;
 

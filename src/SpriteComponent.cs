@@ -165,7 +165,7 @@ namespace LootGrinder.Logic.ClassComponents
 
         public void RenderSprite(SpriteBatch spriteBatch, RenderSnapShot sshot)
         {
-            spriteBatch.Draw(texture, sshot.position, sshot.frame, sshot.color, sshot.rotation, sshot.origin, sshot.scale, sshot.effect, snapshot.layerDepth);
+            spriteBatch.Draw(texture, sshot.position, sshot.frame, sshot.color, sshot.rotation, sshot.origin, sshot.scale, sshot.effect, sshot.layerDepth);
         }
 
         public Rectangle GetFrame()

@@ -13,9 +13,10 @@ namespace LootGrinder.Utility
         {
             List<T> o = new List<T>(original);
             List<T> s = new List<T>();
+            Random random = new Random((int)(randVal * int.MaxValue));
             while (o.Count > 0)
             {
-                int i = (int)(randVal * o.Count);
+                int i = random.Next(o.Count);
                 T p = o[i];
                 o.Remove(p);
                 s.Add(p);
@@ -44,6 +45,7 @@ namespace LootGrinder.Utility
                 bool isEmpty = reader.IsEmptyElement;
                 if (isEmpty)
                 {
+                    reader.Read();
                     return;
                 }
                 reader.ReadStartElement();

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -21,6 +22,7 @@ using LootGrinder.Logic.Tasklets;
 using LootGrinder.Logic.Tasklets.Tasks;
 using LootGrinder.Logic.World;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -126,6 +128,13 @@ namespace LootGrinder.Tests
             game.Press(Buttons.A);
             Assert.Equal(BattleScreen.SubScreen.TARGET_SELECTION, battle.CurrentSubScreen);
             game.Press(Buttons.RightShoulder);
+
+            // a monster falls meanwhile: the targets are listed anew on one hero, and the shoulder takes all heroes again
+            MonsterActor fallen = Beastiary.GetMonsterActor("slime", new Vector2(300, 250), FormationPositions.FRONT);
+            fallen.GetAttributeMonster().ChangeHitPoints(-999);
+            game.Frames(2);
+            ActorFactory.Instance.DisposeActor(fallen);
+            game.Press(Buttons.RightShoulder);
             game.Press(Buttons.A);
             Assert.Equal(HeroBattleTypes.ABILITY1, caster.CurrentAction);
 
@@ -152,6 +161,39 @@ namespace LootGrinder.Tests
             Assert.True(game.RunUntil(() => battle.CurrentSubScreen == BattleScreen.SubScreen.NONE, 60));
             Assert.Equal(HeroBattleTypes.ABILITY2, caster2.CurrentAction);
             Assert.True(game.RunUntil(() => MonstersHitPoints() < before, 300), "Fire did not hurt a monster");
+        }
+
+        /// <summary>Action triggers and their tasklets, written (as a save writes an actor's actions) and read back, work as before.</summary>
+        [Fact]
+        public void TriggersAndTaskletsReadBackAsWritten()
+        {
+            game.StartFieldBattle(null, false, true);
+            HeroActor hero = Player.Instance.Heroes[0];
+            MonsterActor monster = BattleManager.Instance.Monsters[0];
+            short hitPoints = monster.GetAttributeMonster().CurrentHitPoints;
+
+            // an attack blocks the triggers after it
+            Assert.True(ReadBack(new AttackTrigger(49, hero, new List<Actor> { monster }, null), new AttackTrigger()).Blocking);
+
+            // a points bounce still bounces, then takes its points
+            TaskletTrigger bounce = (TaskletTrigger)ReadBack(
+                new TaskletTrigger(new TaskletPointsBounce(-3, true, monster, Color.White)), new TaskletTrigger());
+            TaskletManager.Instance.AddTasklet(bounce.Task);
+            Assert.True(game.Settle());
+            Assert.IsType<BattleScreen>(UIManager.Instance.CurrentScreen);
+            Assert.Equal(hitPoints - 3, monster.GetAttributeMonster().CurrentHitPoints);
+
+            // a particle effect may aim at a place instead of an actor
+            ReadBack(new TaskletTrigger(new TaskletParticleEffect(ParticleType.ELIXIR, new Vector3(300, 200, 0))), new TaskletTrigger());
+        }
+
+        private static IActionTrigger ReadBack(IActionTrigger written, IActionTrigger read)
+        {
+            MemoryStream stream = new MemoryStream();
+            written.Write(new BinaryWriter(stream));
+            stream.Position = 0;
+            read.Read(new BinaryReader(stream));
+            return read;
         }
 
         [Fact]
@@ -273,6 +315,21 @@ namespace LootGrinder.Tests
                     Assert.True(game.RunUntil(() => SoundManager.Instance.CurrentSong == "main" && SoundManager.Instance.IsSongActive, 150)),
                     true, false);
                 Assert.True(game.RunUntil(() => SoundManager.Instance.CurrentSong == "battle" && SoundManager.Instance.IsSongActive, 150));
+
+                // a fade to half the volume stays there (only a fade out returns to full, for the next song)
+                SoundManager.Instance.FadeSong(0.5f, TimeSpan.FromMilliseconds(100));
+                game.Frames(10);
+                Assert.Equal(0.5f, SoundManager.Instance.MusicVolume, 2);
+                SoundManager.Instance.MusicVolume = 1.0f;
+
+                // a disposed sound instance says so and ignores Stop
+                using (SoundEffect effect = new SoundEffect(new byte[4410], 22050, AudioChannels.Mono))
+                {
+                    SoundEffectInstanceName instance = new SoundEffectInstanceName("select", effect.CreateInstance());
+                    instance.Dispose();
+                    Assert.True(instance.IsDisposed);
+                    instance.Stop();
+                }
 
                 // an effect plays at once on a cursor move
                 Assert.True(game.RunUntil(() => battle.CurrentReadyHero != null, 100));

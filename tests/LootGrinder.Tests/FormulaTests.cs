@@ -89,7 +89,21 @@ namespace LootGrinder.Tests
                 Assert.False(hero.GetStatus().HasImage);
                 Assert.Equal(plain, MonsterHit(slime, hero));
 
-                // a shield blocks some sure hits (15 %); without one only the evasion roll misses (1 %)
+                // Goblin Punch (80) at a fallen hero turns on a living one; its level, equal to the slime's, makes the
+                // blow eight times as hard through no defense
+                HeroActor fallen = Player.Instance.Heroes[0];
+                fallen.Level = 2;
+                fallen.GetAttributeHero().CurrentHitPoints = 0;
+                int before = Player.Instance.Heroes.Sum(h => (int)h.GetAttributeHero().CurrentHitPoints);
+                DamageFormulator.GenerateFormula(80, null).Perform(slime, fallen);
+                Assert.True(game.Settle());
+                int punched = before - Player.Instance.Heroes.Sum(h => (int)h.GetAttributeHero().CurrentHitPoints);
+                Assert.True(punched > 6 * 4, "Goblin Punch took " + punched);
+                fallen.Level = 1;
+                foreach (HeroActor h in Player.Instance.Heroes)
+                    h.GetAttributeHero().CurrentHitPoints = h.GetAttributeHero().EffectiveMaxHitPoints;
+
+                // a shield blocks some sure hits (15 %); without one an evasion of 0 never misses
                 int missesBare = Enumerable.Range(0, 100).Count(i => !AttackCalculator.PerformPhysical(slime, hero, null, 100, 0));
                 hero.GetEquipment().EquipHand(ItemTypes.GetItem("buckler"), true);
                 int missesShield = Enumerable.Range(0, 100).Count(i => !AttackCalculator.PerformPhysical(slime, hero, null, 100, 0));
@@ -126,10 +140,29 @@ namespace LootGrinder.Tests
             Apply(cure, healer, hero, (short)(max - 5), 1);
             Assert.Equal(max, attributes.CurrentHitPoints);
 
+            // a full heal on one target restores all HP, on several the spell's power (the data has no such spell)
+            Spell fullHeal = new Spell { Name = "Full Heal", Attack = cure.Attack, DamageFormula = 17, Sound = cure.Sound, ParticleType = cure.ParticleType };
+            Apply(fullHeal, healer, hero, 1, 1);
+            Assert.Equal(max, attributes.CurrentHitPoints);
+
             attributes.CurrentMagicPoints = 0;
-            Apply(ItemTypes.GetConsumable("elixir"), healer, hero, 1, 1);
+            Consumable elixir = ItemTypes.GetConsumable("elixir");
+            Apply(elixir, healer, hero, 1, 1);
             Assert.Equal(max, attributes.CurrentHitPoints);
             Assert.Equal(attributes.EffectiveMaxMagicPoints, attributes.CurrentMagicPoints);
+
+            // on the undead an elixir cuts HP to a few points and heals nothing
+            MonsterActor skeleton = Monster("skeleton", FormationPositions.FRONT);
+            try
+            {
+                DamageFormulator.GenerateFormula(elixir.DamageFormula, new List<object> { elixir, 1 }).Perform(healer, skeleton);
+                Assert.True(game.Settle());
+                Assert.InRange(skeleton.GetAttributeMonster().CurrentHitPoints, 1, 9);
+            }
+            finally
+            {
+                ActorFactory.Instance.DisposeActor(skeleton);
+            }
 
             // Pearl Dust raises the fallen with a quarter of their HP and does nothing to the living
             Consumable dust = ItemTypes.GetConsumable("pearl dust");
@@ -148,6 +181,7 @@ namespace LootGrinder.Tests
             MonsterActor wolf = Monster("wolf", FormationPositions.FRONT);
             MonsterActor slime = Monster("slime", FormationPositions.FRONT);   // weak to fire
             MonsterActor skeleton = Monster("skeleton", FormationPositions.FRONT); // immune to sleep
+            short wolfMagicDefense = wolf.Monster.MagicDefense;
             try
             {
                 Cast("Armor", caster, hero);
@@ -169,9 +203,21 @@ namespace LootGrinder.Tests
                 int onSlime = Burn(caster, slime);
                 Assert.InRange(onWolf, 1, 60);
                 Assert.True(onSlime >= 2 * onWolf, "fire on slime " + onSlime + ", on wolf " + onWolf);
+
+                // pierce (8) and HP leak (12) take a thirty-second of the target's magic defense: above the power, no harm
+                Spell fire = SpellBook.GetSpell("Fire");
+                foreach (short formula in new short[] { 8, 12 })
+                {
+                    Spell spell = new Spell { Name = "Test", Attack = 12, DamageFormula = formula, Status = StatusType.SLEEP, Element = fire.Element, Sound = fire.Sound, ParticleType = fire.ParticleType };
+                    Assert.True(Hurt(spell, caster, wolf) > 0);
+                    wolf.Monster.MagicDefense = 32 * 13;
+                    Assert.True(Hurt(spell, caster, wolf) == 0, "formula " + formula + " through magic defense");
+                    wolf.Monster.MagicDefense = wolfMagicDefense;
+                }
             }
             finally
             {
+                wolf.Monster.MagicDefense = wolfMagicDefense;
                 ActorFactory.Instance.DisposeActor(wolf);
                 ActorFactory.Instance.DisposeActor(slime);
                 ActorFactory.Instance.DisposeActor(skeleton);
@@ -290,7 +336,7 @@ namespace LootGrinder.Tests
         }
 
         /// <summary>
-        /// The HP a monster's fight takes from a hero at full HP: asleep, the hit is sure; awake, a 1 % miss is retried.
+        /// The HP a monster's fight takes from a hero at full HP: asleep, the hit is sure; awake, a miss is retried.
         /// </summary>
         private int MonsterHit(MonsterActor monster, HeroActor hero, bool asleep = true)
         {
@@ -312,14 +358,24 @@ namespace LootGrinder.Tests
         /// <summary>Fire's damage on a monster.</summary>
         private int Burn(HeroActor caster, MonsterActor monster)
         {
+            return Hurt(SpellBook.GetSpell("Fire"), caster, monster);
+        }
+
+        /// <summary>A spell's damage on a monster.</summary>
+        private int Hurt(Spell spell, HeroActor caster, MonsterActor monster)
+        {
             int before = monster.GetAttributeMonster().CurrentHitPoints;
-            Cast("Fire", caster, monster);
+            Cast(spell, caster, monster);
             return before - monster.GetAttributeMonster().CurrentHitPoints;
         }
 
         private void Cast(string spell, HeroActor caster, Actor target)
         {
-            Spell s = SpellBook.GetSpell(spell);
+            Cast(SpellBook.GetSpell(spell), caster, target);
+        }
+
+        private void Cast(Spell s, HeroActor caster, Actor target)
+        {
             DamageFormulator.GenerateFormula(s.DamageFormula, new List<object> { s, 1 }).Perform(caster, target);
             Assert.True(game.Settle());
         }

@@ -278,6 +278,14 @@ namespace LootGrinder.Tests
 
             Pad(Buttons.B);
             Assert.Equal(SubScreen.ITEMS, Sub);
+
+            // the last potions spent: ITEMS lists nothing, and A picks nothing
+            P.Inventory.RemoveItem(ItemTypes.GetItem("small potion"), 4);
+            Pad(Buttons.B, Buttons.A);
+            Assert.Equal(SubScreen.ITEMS, Sub);
+            Pad(Buttons.A);
+            Assert.Equal(SubScreen.ITEMS, Sub);
+            Assert.Equal(-1, Field<int>("selectedItem"));
         }
 
         /// <summary>Job 12: PARTY switches the formation front/back and opens a hero's INFO.</summary>

@@ -210,6 +210,11 @@ namespace LootGrinder.Tests
             eq.EquipHand(I("gladius"), true);
             Assert.False(eq.IsTwoHanded()); // the Gladius does not allow a double grip
 
+            // each hand's weapon names its own command spell
+            eq.EquipHand(new Weapon { Name = "Test Rod", WeaponCat = Weapon.WeaponType.ROD, Command = "Fire" }, false);
+            Assert.Same(SpellBook.GetSpell("Fire"), eq.GetCommandSpell(false));
+            Assert.Null(eq.GetCommandSpell(true));
+
             // hands take weapons and shields only; armor slots take no shield
             Assert.Throws<NotSupportedException>(() => eq.EquipHand(I("cloak"), true));
             Assert.Throws<NotSupportedException>(() => eq.EquipArmor((Armor)I("buckler")));

@@ -1,8 +1,10 @@
 using System.Collections.Generic;
+using System.Linq;
 using LootGrinder.Logic;
 using LootGrinder.Logic.Actors;
 using LootGrinder.Logic.Items;
 using LootGrinder.Logic.Jobs;
+using LootGrinder.Utility;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -132,6 +134,12 @@ namespace LootGrinder.Tests
                     found.Add(item);
                 }
                 Assert.NotEmpty(found);
+                Assert.True(found.OfType<Consumable>().Select(i => i.Name).Distinct().Count() > 1, "always the same consumable");
+
+                // the shuffle loot and stores draw from: a hundred seeds give (nearly) a hundred orders of ten
+                int orders = Enumerable.Range(0, 100)
+                    .Select(i => string.Join(",", UtilityCollection.ShuffleList(i / 100.0, Enumerable.Range(0, 10)))).Distinct().Count();
+                Assert.True(orders > 90, orders + " orders");
             }
             finally
             {

@@ -159,8 +159,9 @@ namespace LootGrinder.Graphics.UI
                         (float)(UIManager.SHIFT_TRANSITION - timer) / 250f);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Console.WriteLine(ex);
             }
         }//Draw
 

@@ -212,10 +212,11 @@ namespace LootGrinder.Logic.ClassComponents
                     }
                     fade = Math.Min(1, fade);
                     
-                    snap.color = new Color(snap.color.R * fade / 255f,
-                        snap.color.G * fade / 255f,
-                        snap.color.B * fade / 255f,
-                        snap.color.A * fade / 255f);
+                    Color color = owner.GetSprite().Snapshot.color;
+                    snap.color = new Color(color.R * fade / 255f,
+                        color.G * fade / 255f,
+                        color.B * fade / 255f,
+                        color.A * fade / 255f);
                     if (owner is HeroActor)
                     {
                         snap.position.X += snap.frame.Width / 3;

@@ -122,7 +122,10 @@ namespace LootGrinder.Logic.Battles.Actions
         public List<Actor> Targets { get; set; }
         public object Supplement { get; set; }
 
-        public AttackTrigger() : base() { }
+        public AttackTrigger() : base()
+        {
+            this.Blocking = true;
+        }
 
         public AttackTrigger(short formulaId, Actor attacker, List<Actor> targets, object supplement)
             : base()

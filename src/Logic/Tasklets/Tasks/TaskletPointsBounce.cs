@@ -153,6 +153,7 @@ namespace LootGrinder.Logic.Tasklets.Tasks
         ///<inheritdoc />
         public override void Write(BinaryWriter writer)
         {
+            base.Write(writer);
             writer.Write(points);
             writer.Write(isHitPoints);
             writer.Write(target.ActorID);
@@ -163,6 +164,7 @@ namespace LootGrinder.Logic.Tasklets.Tasks
         ///<inheritdoc />
         public override void Read(BinaryReader reader)
         {
+            base.Read(reader);
             points = reader.ReadInt16();
             isHitPoints = reader.ReadBoolean();
             UInt16 aid = reader.ReadUInt16();

@@ -401,7 +401,7 @@ namespace LootGrinder.Logic.Actors
                     List<JobAbility> unlocked = CurrentJob.GetUnlockedAbilities();
                     if (unlocked.Count == 0)
                     {
-                        return false;
+                        return this.ChangeJobExp(leftOver, out newJob);
                     }
 
                     this.ChangeJobExp(leftOver, out newJob);

@@ -26,7 +26,7 @@ namespace LootGrinder.Logic.Audio
         /// </summary>
         public bool IsDisposed
         {
-            get { return instance.IsDisposed; }
+            get { return instance == null || instance.IsDisposed; }
         }
         
         /// <summary>
@@ -161,7 +161,7 @@ namespace LootGrinder.Logic.Audio
         /// </summary>
         public void Stop()
         {
-            if(!instance.IsDisposed)
+            if(!IsDisposed)
                 instance.Stop();
         }
 

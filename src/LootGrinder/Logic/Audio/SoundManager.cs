@@ -287,7 +287,8 @@ namespace LootGrinder.Logic.Audio
                 }
                 else
                 {
-                    if (!songs.TryGetValue(songName, out currentSong))
+                    Song song;
+                    if (!songs.TryGetValue(songName, out song))
                     {
                         Console.WriteLine(string.Format("Song '{0}' not found", songName));
                         return;
@@ -303,6 +304,7 @@ namespace LootGrinder.Logic.Audio
                         stopSongName = CurrentSong; // flag this song to stop
                     }
 
+                    currentSong = song;
                     CurrentSong = songName;
                     isMusicPaused = false;
 
@@ -548,7 +550,6 @@ namespace LootGrinder.Logic.Audio
             if (!sounds.TryGetValue(soundName, out sound))
             {
                 Console.WriteLine(string.Format("Sound '{0}' not found", soundName));
-                return;
             }
 
             for (int i = 0; i < playingSounds.Length; i++)
@@ -627,7 +628,7 @@ namespace LootGrinder.Logic.Audio
                             StopAndPlayQueuedSong();
                         }
 
-                        MusicVolume = 1.0f;
+                        MusicVolume = !Enabled ? 0.0f : fadeEffect.TargetVolume == 0.0f ? 1.0f : fadeEffect.TargetVolume;
                     }
                     else
                     {

@@ -693,13 +693,14 @@ namespace LootGrinder.Logic.ClassComponents
             return false;
         }
 
-        // Method that returns the command spell of the right hand weapon, if any
+        // Method that returns the command spell of the right (or left) hand weapon, if any
         public Spell GetCommandSpell(bool rightHand)
         {
             Spell answer = null;
-            if (this.rightHand is Weapon && !String.IsNullOrEmpty(((Weapon)this.rightHand).Command))
+            Item hand = rightHand ? this.rightHand : this.leftHand;
+            if (hand is Weapon && !String.IsNullOrEmpty(((Weapon)hand).Command))
             {
-                String spellName = ((Weapon)this.rightHand).Command;
+                String spellName = ((Weapon)hand).Command;
                 answer = SpellBook.GetSpell(spellName);
             }
             return answer;

@@ -416,12 +416,15 @@ namespace LootGrinder.Logic.Items
 
                 foreach (Item item in Player.Instance.Inventory.Items.Keys)
                 {
-                    totalCost += item.BuyPrice;
+                    if (item is Weapon)
+                    {
+                        totalCost += item.BuyPrice;
+                        ++numWeapons;
+                    }
 
                     if (item is Weapon && item.BuyPrice > maxCost)
                     {
                         maxCost = item.BuyPrice;
-                        ++numWeapons;
                     }
                 }
 
@@ -474,12 +477,15 @@ namespace LootGrinder.Logic.Items
 
                 foreach (Item item in Player.Instance.Inventory.Items.Keys)
                 {
-                    totalCost += item.BuyPrice;
+                    if (item is Armor)
+                    {
+                        totalCost += item.BuyPrice;
+                        ++numArmor;
+                    }
 
                     if (item is Armor && item.BuyPrice > maxCost)
                     {
                         maxCost = item.BuyPrice;
-                        ++numArmor;
                     }
                 }
 
@@ -533,6 +539,8 @@ namespace LootGrinder.Logic.Items
 
                 if (!lootGenerator)
                     storeItems.Sort(new PriceLowToHighComparer());
+                else
+                    storeItems = UtilityCollection.ShuffleList<Item>(randomSeed, storeItems);
             }
 
             return storeItems;

@@ -75,7 +75,7 @@ namespace LootGrinder.Logic.Battles {
                         }
 
                         chance = UtilityMath.RandomInt(0, 99);
-                        if (chance > toEvade) {
+                        if (chance >= toEvade) {
                             hit = true;
                         }
                     }

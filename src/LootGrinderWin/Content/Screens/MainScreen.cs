@@ -156,7 +156,7 @@ namespace LootGrinder.Graphics.UI.Screens
             }
 
             spriteBatch.Draw(misc, new Vector2(346, 406), new Rectangle(0, 105, 154, 63), alpha);
-            string gold = string.Format("{0:N0}", Logic.Player.Instance.Gold).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string gold = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:N0}", Logic.Player.Instance.Gold);
             UIManager.Instance.DrawTextWithShadow(spriteBatch, gold, new Vector2(520, 423), FontType.DEFAULT, alpha);
             spriteBatch.Draw(UIManager.Instance.GeneralTexture, yesButton.Position, new Rectangle(873, 0, 115, 78), yesColor);
 

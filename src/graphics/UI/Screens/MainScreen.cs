@@ -573,10 +573,14 @@ namespace LootGrinder.Graphics.UI.Screens
             {
                 beethoven.A = 240;
             }
+            else
+            {
+                beethoven.A = alpha.A;
+            }
             spriteBatch.Draw(misc, new Vector2(665, 280), new Rectangle(0, 0, 103, 103),
                 beethoven, saveRotation, new Vector2(51, 51), 1.0f, SpriteEffects.None, 0.5f);
 
-            string goldMessage = string.Format("{0:N0}", Player.Instance.Gold).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            string goldMessage = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:N0}", Player.Instance.Gold);
             UIManager.Instance.DrawTextWithShadow(spriteBatch, goldMessage, new Vector2(520, 423), FontType.DEFAULT, alpha);
 
             if (cursorIndex != -1 && currentSubScreen == SubScreen.MAIN)

@@ -256,13 +256,15 @@ namespace LootGrinder.Graphics.UI.Screens
                             StorageDeviceManager.Instance.SharedSaveDevice.PromptForDevice();
                             if (StorageDeviceManager.Instance.SaveDevice == null)
                             {
-                                StorageDeviceManager.Instance.SharedSaveDevice.DeviceSelected += 
-                                    (s, e) =>
+                                System.EventHandler selected = null;
+                                selected = (s, e) =>
                                     {
+                                        StorageDeviceManager.Instance.SharedSaveDevice.DeviceSelected -= selected;
                                         StorageDeviceManager.Instance.SaveDevice = (SaveDevice)s;
                                         if (UIManager.Instance.CurrentScreen is TitleScreen)
                                             LoadAnySaveAndGo();
                                     };
+                                StorageDeviceManager.Instance.SharedSaveDevice.DeviceSelected += selected;
                             }
                             else
                             {

@@ -268,6 +268,9 @@ namespace LootGrinder.Logic.Battles.Formulas
                 EventManager.Instance.QueueEvent(new UICancelActionTriggerEvent(attacker));
                 return;
             }
+            targetIsHero = target is HeroActor;
+            targetHeroActor = target as HeroActor;
+            targetMonsterActor = target as MonsterActor;
             
             // Damage
             short damage = 0;

@@ -509,7 +509,7 @@ namespace LootGrinder.Graphics.UI.Screens
 								Color color2 = color;
 								if ((currentReadyHero.GetStatus().HasSilence) && (currentReadyHero.Ability1.SilenceEffected))
 								{
-									color2 = new Color(0.4f, 0.4f, 0.4f, (float) color.A);
+									color2 = new Color(0.4f, 0.4f, 0.4f, color.A / 255f);
 								}
 								spriteBatch.Draw(actionMenu, ability1Button.Position, currentReadyHero.Ability1.ActionButtonFrame, color2);
 							}
@@ -518,7 +518,7 @@ namespace LootGrinder.Graphics.UI.Screens
 								Color color3 = color;
 								if ((currentReadyHero.GetStatus().HasSilence) && (currentReadyHero.Ability2.SilenceEffected))
 								{
-									color3 = new Color(0.4f, 0.4f, 0.4f, (float) color.A);
+									color3 = new Color(0.4f, 0.4f, 0.4f, color.A / 255f);
 								}
 								spriteBatch.Draw(actionMenu, ability2Button.Position, currentReadyHero.Ability2.ActionButtonFrame, color3);
 							}
@@ -1197,7 +1197,8 @@ namespace LootGrinder.Graphics.UI.Screens
 						}
 						if (cursorLocations[cursorIndex].X >= HERO_POSITION_X)
 						{
-							for (int i = 0; i < cursorLocations.Count; i++)
+							bool front = false;
+							for (int i = 0; i < cursorLocations.Count && !front; i++)
 							{
 								Vector2 point = cursorLocations[i];
 								if ((point.X < HERO_POSITION_X) && (point != Vector2.One) && (point != -Vector2.One))
@@ -1207,6 +1208,7 @@ namespace LootGrinder.Graphics.UI.Screens
 									{
 										if (monster.GetBounding().DoesTarget(point, true) && (monster.FormationPosition == FormationPositions.FRONT))
 										{
+											front = true;
 											break;
 										}
 									}
@@ -1608,6 +1610,7 @@ namespace LootGrinder.Graphics.UI.Screens
 		{
 			lastTargetType = targetType;
 			cursorLocations.Clear();
+			cursorIndexPriorToMulti = -1;
 			if (targetType == Spell.SpellTargetType.SELF)
 			{
 				cursorIndex = 0;

@@ -1044,7 +1044,7 @@ namespace LootGrinder.Logic.Battles.Formulas
             {
                 targetDefense = (short)(((target) as HeroActor).GetEquipment().GetDefense() / 4);
             }
-            if (source.GetAttributeHero().CurrentMagicPoints > weapon.MagicPointCost)
+            if (source.GetAttributeHero().CurrentMagicPoints >= weapon.MagicPointCost)
             {
                 source.GetAttributeHero().ChangeMagicPoints((short)-weapon.MagicPointCost);
                 weaponAttackPower += weapon.RuneBonus;
@@ -1134,7 +1134,7 @@ namespace LootGrinder.Logic.Battles.Formulas
             if (spell != null)
             {
                 int commandSuccess = UtilityMath.RandomInt(0, 99);
-                if (commandSuccess <= weapon.CommandChance)
+                if (commandSuccess < weapon.CommandChance)
                 {
                     TaskletManager.Instance.AddTasklet(new TaskletDialog(spell.Name));
                     List<object> spellStuff = new List<object>(2);

@@ -104,7 +104,7 @@ namespace LootGrinder.Logic.Tasklets.Tasks
             writer.Write(progressTimer);
 
             writer.Write(particleType.ToString());
-            writer.Write(targetActor.ActorID);
+            writer.Write(targetActor != null ? targetActor.ActorID : ushort.MaxValue);
             writer.Write(targetPosition.X);
             writer.Write(targetPosition.Y);
             writer.Write(targetPosition.Z);

@@ -546,7 +546,7 @@ namespace LootGrinder.Graphics.UI.Screens
                         UIManager.Instance.DrawTextWithShadow(spriteBatch, txt, position, FontType.DEFAULT, txt_alpha);
 
 
-                        if (selectedItem == i && spell.UsableInUI)
+                        if (selectedItem == count - 1 && spell.UsableInUI)
                         {
                             Color buttonAlpha = Color.White;
                             if (spell.MPCost > hero.GetAttributeHero().CurrentMagicPoints)

@@ -66,6 +66,8 @@ namespace LootGrinder.Logic.Battles.Formulas {
                 if(item == null) {
                     if(ItemTypes.GetItem(monster.Monster.StealRare) != null) {
                         TaskletManager.Instance.AddTasklet(new TaskletDialog("Couldn't Steal!"));
+                        EventManager.Instance.QueueEvent(new UICancelActionTriggerEvent(attacker));
+                        return;
                     }
                     else {
                         TaskletManager.Instance.AddTasklet(new TaskletDialog("Nothing to Steal!"));

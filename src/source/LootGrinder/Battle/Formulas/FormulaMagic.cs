@@ -67,13 +67,13 @@ namespace LootGrinder.Logic.Battles.Formulas {
                 attackerLv = (short)((attackerMonster.Level * attackerMonster.GetAttributeMonster().MagicPower / 256) + 4);
             }
             short magicDefense = 0;
-            if (isAttackerHero)
+            if (isTargetHero)
             {
-                magicDefense = (short)(attackerHero.GetEquipment().GetMagicDefense() / 32);
+                magicDefense = (short)(targetHero.GetEquipment().GetMagicDefense() / 32);
             }
             else
             {
-                magicDefense = (short)(attackerMonster.Monster.MagicDefense / 32);
+                magicDefense = (short)(targetMonster.Monster.MagicDefense / 32);
             }
 
             if (isTargetHero && targetHero.GetStatus().HasAegis || 
@@ -296,13 +296,13 @@ namespace LootGrinder.Logic.Battles.Formulas {
             }
 
             short targetDefense = 0;
-            if (isAttackerHero)
+            if (isTargetHero)
             {
-                targetDefense = (short)(attackerHero.GetEquipment().GetMagicDefense() / 32);
+                targetDefense = (short)(targetHero.GetEquipment().GetMagicDefense() / 32);
             }
             else
             {
-                targetDefense = (short)(attackerMonster.Monster.MagicDefense / 32);
+                targetDefense = (short)(targetMonster.Monster.MagicDefense / 32);
             }
 
             AttackCalculator.CalculateSpellModifiers(spell, targetCount, ref spellAttack);
@@ -551,7 +551,7 @@ namespace LootGrinder.Logic.Battles.Formulas {
 
             AttackCalculator.CalculateSpellModifiers(spell, targetCount, ref healingReduce);
 
-            healingStat = (short)(Math.Min(9999, (spell.Attack - targetDefense) * attakcerLv) * -1);
+            healingStat = (short)(Math.Min(9999, targetCount == 1 ? healingStat : (healingReduce - targetDefense) * attakcerLv) * -1);
             if (healingStat > 0)
             {
                 healingStat = 0;
@@ -1110,6 +1110,7 @@ namespace LootGrinder.Logic.Battles.Formulas {
                 if (target.GetAttributeMonster().CurrentHitPoints > resetHP)
                 {
                     ((MonsterActor)target).GetAttributeMonster().CurrentHitPoints = (short)resetHP;
+                    return;
                 }
             }
 

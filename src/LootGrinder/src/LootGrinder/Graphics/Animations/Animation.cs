@@ -107,7 +107,7 @@ namespace LootGrinder.Graphics.Animations
                 //Rotation, always write it anyway.
                 writer.Write(this.Rotation);
                 //Translation.
-                if (this.Transition != null)
+                if (this.Translation != Vector2.Zero)
                 {
                     writer.Write(this.Translation.X);
                     writer.Write(this.Translation.Y);

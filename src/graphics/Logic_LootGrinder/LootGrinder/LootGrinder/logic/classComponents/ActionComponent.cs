@@ -152,6 +152,7 @@ namespace LootGrinder.Logic.ClassComponents
             String tempStr = reader.ReadString();
             ActionTriggerType type = (ActionTriggerType)Enum.Parse(typeof(ActionTriggerType), tempStr, true);
 
+            currentTrigger = null;
             switch (type)
             {
                 case ActionTriggerType.COMPLETE:

@@ -155,8 +155,7 @@ namespace LootGrinder.Tests
             MonsterActor skeleton = Monster("skeleton", FormationPositions.FRONT);
             try
             {
-                DamageFormulator.GenerateFormula(elixir.DamageFormula, new List<object> { elixir, 1 }).Perform(healer, skeleton);
-                Assert.True(game.Settle());
+                Use(elixir, healer, skeleton, 1);
                 Assert.InRange(skeleton.GetAttributeMonster().CurrentHitPoints, 1, 9);
             }
             finally
@@ -365,25 +364,25 @@ namespace LootGrinder.Tests
         private int Hurt(Spell spell, HeroActor caster, MonsterActor monster)
         {
             int before = monster.GetAttributeMonster().CurrentHitPoints;
-            Cast(spell, caster, monster);
+            Use(spell, caster, monster, 1);
             return before - monster.GetAttributeMonster().CurrentHitPoints;
         }
 
         private void Cast(string spell, HeroActor caster, Actor target)
         {
-            Cast(SpellBook.GetSpell(spell), caster, target);
-        }
-
-        private void Cast(Spell s, HeroActor caster, Actor target)
-        {
-            DamageFormulator.GenerateFormula(s.DamageFormula, new List<object> { s, 1 }).Perform(caster, target);
-            Assert.True(game.Settle());
+            Use(SpellBook.GetSpell(spell), caster, target, 1);
         }
 
         /// <summary>A spell or consumable's formula on a hero whose HP is set first.</summary>
         private void Apply(object spellOrItem, HeroActor user, HeroActor target, short hitPoints, int targetCount)
         {
             target.GetAttributeHero().CurrentHitPoints = hitPoints;
+            Use(spellOrItem, user, target, targetCount);
+        }
+
+        /// <summary>A spell or consumable's formula from the user on the target, until its tasklets are done.</summary>
+        private void Use(object spellOrItem, HeroActor user, Actor target, int targetCount)
+        {
             short formula = spellOrItem is Spell ? ((Spell)spellOrItem).DamageFormula : ((Consumable)spellOrItem).DamageFormula;
             DamageFormulator.GenerateFormula(formula, new List<object> { spellOrItem, targetCount }).Perform(user, target);
             Assert.True(game.Settle());

@@ -199,6 +199,7 @@ namespace LootGrinder.Logic.ClassComponents
             if (HasImage)
             {
                 RenderSnapShot snap = new RenderSnapShot(owner.GetSprite().Snapshot);
+                Color color = snap.color;
                 for (int i = 1; i <= ImageCount; i++)
                 {
                     float fade = 1f * (imageTimer / (float)IMAGE_UPDATE);
@@ -212,7 +213,6 @@ namespace LootGrinder.Logic.ClassComponents
                     }
                     fade = Math.Min(1, fade);
                     
-                    Color color = owner.GetSprite().Snapshot.color;
                     snap.color = new Color(color.R * fade / 255f,
                         color.G * fade / 255f,
                         color.B * fade / 255f,

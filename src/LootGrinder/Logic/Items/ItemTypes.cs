@@ -420,11 +420,11 @@ namespace LootGrinder.Logic.Items
                     {
                         totalCost += item.BuyPrice;
                         ++numWeapons;
-                    }
 
-                    if (item is Weapon && item.BuyPrice > maxCost)
-                    {
-                        maxCost = item.BuyPrice;
+                        if (item.BuyPrice > maxCost)
+                        {
+                            maxCost = item.BuyPrice;
+                        }
                     }
                 }
 
@@ -481,11 +481,11 @@ namespace LootGrinder.Logic.Items
                     {
                         totalCost += item.BuyPrice;
                         ++numArmor;
-                    }
 
-                    if (item is Armor && item.BuyPrice > maxCost)
-                    {
-                        maxCost = item.BuyPrice;
+                        if (item.BuyPrice > maxCost)
+                        {
+                            maxCost = item.BuyPrice;
+                        }
                     }
                 }
 

@@ -282,8 +282,7 @@ namespace LootGrinder.Graphics.Animations
                 }
                 this.currentFrame = this.animationFrames[this.animationIndex];
                 this.helper.NotBlocking = !this.blockingFrames[this.animationIndex];
-                int timing = this.timingFrames[this.animationIndex];
-                this.animationTimer = timing;
+                this.animationTimer = this.timingFrames[this.animationIndex];
             }
             return false;
         }
@@ -313,7 +312,7 @@ namespace LootGrinder.Graphics.Animations
                 {
                     case ItemAnimationType.ATTACK_SMASH:
                     case ItemAnimationType.ATTACK_SWING:
-                        if ((int)this.animationIndex % 2 == 0)
+                        if (this.animationIndex % 2 == 0)
                         {
                             if (this.helper.ItemBehind)
                             {
@@ -381,7 +380,7 @@ namespace LootGrinder.Graphics.Animations
                 {
                     case ItemAnimationType.ATTACK_SMASH:
                     case ItemAnimationType.ATTACK_SWING:
-                        if ((int)this.animationIndex % 2 == 1)
+                        if (this.animationIndex % 2 == 1)
                         {
                             rotation = (float)Math.PI / 2;
                             if (this.helper.ItemBehind)
@@ -410,7 +409,7 @@ namespace LootGrinder.Graphics.Animations
                         }
                         break;
                     case ItemAnimationType.ATTACK_PUNCH:
-                        if ((int)this.animationIndex % 2 == 1)
+                        if (this.animationIndex % 2 == 1)
                         {
                             if (this.helper.ItemBehind)
                             {

@@ -587,7 +587,7 @@ namespace LootGrinder.Graphics.Animations
                     this.animationFrames = new int[] { 0 };
                     this.blockingFrames = new bool[] { true };
                     this.timingFrames = new int[] { 1800 };
-                    this.helper.Effect = new MonsterDeathEffect(1600);
+                    this.helper.Effect = new MonsterDeathEffect(MonsterDeathEffect.TIME);
                     break;
                 case AnimationType.NORMAL:
                 default:

@@ -91,8 +91,8 @@ namespace LootGrinder.Graphics.Animations.Effects
         {
             time_remaining = reader.ReadInt32();
             start_time = reader.ReadInt32();
-            color = new Color((int)reader.ReadByte(), (int)reader.ReadByte(),
-                (int)reader.ReadByte(), (int)reader.ReadByte());
+            color = new Color(reader.ReadByte(), reader.ReadByte(),
+                reader.ReadByte(), reader.ReadByte());
         }
     }
 }

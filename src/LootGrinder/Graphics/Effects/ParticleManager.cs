@@ -203,7 +203,7 @@ namespace LootGrinder.Graphics.Effects
         {
             // note 0 is the empty particle type, so skip
             renderer.LoadContent(DeviceManager.Instance.Content);
-            for (int i = 1; i < 56; i++)
+            for (int i = 1; i < (int)ParticleType.END; i++)
             {
                 // deserialize the xml effect trails
                 effectTrails[(ParticleType)i] =

@@ -257,8 +257,8 @@ namespace LootGrinder.Graphics.Effects
         public void DrawBaseLayer(GameTime gameTime)
         {
             Matrix identity = Matrix.Identity;
-            Matrix temp = Matrix.Identity;
-            Matrix temp2 = Matrix.Identity;
+            Matrix view = Matrix.Identity;
+            Matrix projection = Matrix.Identity;
             Vector3 pos = new Vector3(
                 Camera.Instance.Position.X,
                 Camera.Instance.Position.Y,
@@ -268,7 +268,7 @@ namespace LootGrinder.Graphics.Effects
             foreach (ParticleType i in baseLayerEffects)
             {
                 effect = particleEffects[i];
-                renderer.RenderEffect(effect, ref identity, ref temp, ref temp2, ref pos);
+                renderer.RenderEffect(effect, ref identity, ref view, ref projection, ref pos);
             }
         }
 
@@ -281,8 +281,8 @@ namespace LootGrinder.Graphics.Effects
         public void DrawTopLayer(GameTime gameTime)
         {
             Matrix identity = Matrix.Identity;
-            Matrix temp = Matrix.Identity;
-            Matrix temp2 = Matrix.Identity;
+            Matrix view = Matrix.Identity;
+            Matrix projection = Matrix.Identity;
             Vector3 pos = new Vector3(
                 Camera.Instance.Position.X,
                 Camera.Instance.Position.Y,
@@ -292,7 +292,7 @@ namespace LootGrinder.Graphics.Effects
             foreach (ParticleType i in topLayerEffects)
             {
                 effect = particleEffects[i];
-                renderer.RenderEffect(effect, ref identity, ref temp, ref temp2, ref pos);
+                renderer.RenderEffect(effect, ref identity, ref view, ref projection, ref pos);
             }
         }
 

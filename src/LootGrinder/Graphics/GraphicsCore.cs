@@ -42,7 +42,7 @@ namespace LootGrinder.Graphics
         public void Initialize()
         {
             renderTarget = new RenderTarget2D(DeviceManager.Instance.GraphicsDevice,
-                800, 480);
+                DeviceManager.PHONE_WIDTH, DeviceManager.PHONE_HEIGHT);
 
             UIManager.Instance.Initialize();
             ParticleManager.Instance.Initialize();

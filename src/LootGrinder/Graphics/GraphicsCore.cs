@@ -35,8 +35,7 @@ namespace LootGrinder.Graphics
 
         public GraphicsCore()
         {
-            EventListener listener = this.HandleEvents;
-            EventManager.Instance.AddListener(listener, EventType.KILLSWITCH);
+            EventManager.Instance.AddListener(this.HandleEvents, EventType.KILLSWITCH);
         }
 
         public void Initialize()
@@ -84,11 +83,9 @@ namespace LootGrinder.Graphics
             {
                 DeviceManager.Instance.GraphicsDevice.SetRenderTarget(null);
 
-                Texture2D gameTexture = renderTarget;
-
                 DeviceManager.Instance.GraphicsDevice.Clear(Color.Black);
                 spriteBatch.Begin();
-                spriteBatch.Draw(gameTexture, DeviceManager.Instance.RenderRect, Color.White);
+                spriteBatch.Draw(renderTarget, DeviceManager.Instance.RenderRect, Color.White);
                 spriteBatch.End();
             }
         }

@@ -262,8 +262,7 @@ namespace LootGrinder.Logic
                                 Player.Instance.ChangeGold(reader.ReadInt32() - Player.Instance.Gold);
                                 Player.Instance.LootChance = reader.ReadInt32();
                                 Player.Instance.Sound = reader.ReadBoolean();
-                                string f = reader.ReadString();
-                                Player.Instance.Formation = (FormationPositions)Enum.Parse(typeof(FormationPositions), f, true);
+                                Player.Instance.Formation = (FormationPositions)Enum.Parse(typeof(FormationPositions), reader.ReadString(), true);
                                 Player.Instance.FieldCounter = reader.ReadInt16();
                                 Player.Instance.FieldLevel = reader.ReadInt16();
                                 Player.Instance.MountainCounter = reader.ReadInt16();
@@ -436,7 +435,7 @@ namespace LootGrinder.Logic
                     break;
 
                 default:
-                    throw new System.NotImplementedException("LogicCore cannot handle this event: " + evt.EventType);
+                    throw new NotImplementedException("LogicCore cannot handle this event: " + evt.EventType);
             }
         }
 

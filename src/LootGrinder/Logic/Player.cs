@@ -81,7 +81,7 @@ namespace LootGrinder.Logic
             this.heroes[3].GetEquipment().EquipHand(ItemTypes.GetItem("rod"), true);
             this.heroes[3].GetEquipment().EquipArmor(ItemTypes.GetItem("cloak") as Armor);
 
-            this.inventory.AddItem((Item)ItemTypes.GetConsumable("small potion"), 5);
+            this.inventory.AddItem(ItemTypes.GetConsumable("small potion"), 5);
         }
 
         public void ChangeGold(int delta)

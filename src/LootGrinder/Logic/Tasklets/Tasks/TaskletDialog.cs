@@ -113,7 +113,7 @@ namespace LootGrinder.Logic.Tasklets.Tasks
         /// </summary>
         /// <param name="gameTime"></param>
         /// <param name="spriteBatch"></param>
-        public override void Draw(GameTime gameTime, Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch)
+        public override void Draw(GameTime gameTime, SpriteBatch spriteBatch)
         {
             // Get the offset for drawing.
             Vector2 offset = new Vector2(0, YOffset);

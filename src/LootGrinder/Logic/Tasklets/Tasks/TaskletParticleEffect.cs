@@ -117,8 +117,7 @@ namespace LootGrinder.Logic.Tasklets.Tasks
             progressIndex = reader.ReadInt32();
             progressTimer = reader.ReadInt32();
 
-            string temp = reader.ReadString();
-            particleType = (ParticleType)Enum.Parse(typeof(ParticleType), temp, true);
+            particleType = (ParticleType)Enum.Parse(typeof(ParticleType), reader.ReadString(), true);
 
             ushort actorID = reader.ReadUInt16();
             targetActor = ActorFactory.Instance.GetActor(actorID);

@@ -167,8 +167,7 @@ namespace LootGrinder.Logic.Tasklets.Tasks
             base.Read(reader);
             points = reader.ReadInt16();
             isHitPoints = reader.ReadBoolean();
-            UInt16 aid = reader.ReadUInt16();
-            target = ActorFactory.Instance.GetActor(aid);
+            target = ActorFactory.Instance.GetActor(reader.ReadUInt16());
             animate = reader.ReadBoolean();
             forceDone = reader.ReadBoolean();
 

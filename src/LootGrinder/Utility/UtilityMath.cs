@@ -63,8 +63,7 @@ namespace LootGrinder.Utility
         /// <returns></returns>
         private static float RandomRange(float h)
         {
-            float result = MathHelper.Lerp(-h, h, (float)random.NextDouble());
-            return result;
+            return MathHelper.Lerp(-h, h, (float)random.NextDouble());
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace LootGrinder.Utility
         /// <param name="min"></param>
         /// <param name="max"></param>
         /// <returns></returns>
-        public static float RandomFloat(System.Random rand, float min, float max)
+        public static float RandomFloat(Random rand, float min, float max)
         {
             return MathHelper.Lerp(min, max, (float)rand.NextDouble());
         }
@@ -51,7 +51,7 @@ namespace LootGrinder.Utility
         /// <param name="min"></param>
         /// <param name="max"></param>
         /// <returns></returns>
-        public static int RandomInt(System.Random rand, int min, int max)
+        public static int RandomInt(Random rand, int min, int max)
         {
             return rand.Next(min, max + 1);
         }

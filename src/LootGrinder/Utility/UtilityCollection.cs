@@ -11,17 +11,17 @@ namespace LootGrinder.Utility
     {
         public static List<T> ShuffleList<T>(double randVal, IEnumerable<T> original)
         {
-            List<T> o = new List<T>(original);
-            List<T> s = new List<T>();
+            List<T> remaining = new List<T>(original);
+            List<T> shuffled = new List<T>();
             Random random = new Random((int)(randVal * int.MaxValue));
-            while (o.Count > 0)
+            while (remaining.Count > 0)
             {
-                int i = random.Next(o.Count);
-                T p = o[i];
-                o.Remove(p);
-                s.Add(p);
+                int i = random.Next(remaining.Count);
+                T picked = remaining[i];
+                remaining.Remove(picked);
+                shuffled.Add(picked);
             }
-            return s;
+            return shuffled;
         }
 
         /**

@@ -42,8 +42,7 @@ namespace LootGrinder.Utility
 
             public void ReadXml(XmlReader reader)
             {
-                bool isEmpty = reader.IsEmptyElement;
-                if (isEmpty)
+                if (reader.IsEmptyElement)
                 {
                     reader.Read();
                     return;
@@ -76,8 +75,7 @@ namespace LootGrinder.Utility
                 System.Reflection.Assembly assembly = BaseType.Assembly;
                 foreach (Type t in assembly.GetTypes())
                 {
-                    bool flag = !t.IsAbstract && !t.IsInterface && BaseType.IsAssignableFrom(t);
-                    if (flag)
+                    if (!t.IsAbstract && !t.IsInterface && BaseType.IsAssignableFrom(t))
                     {
                         result.Add(t);
                     }

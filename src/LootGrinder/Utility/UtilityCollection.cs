@@ -37,7 +37,7 @@ namespace LootGrinder.Utility
             public void WriteXml(XmlWriter writer)
             {
                 List<T> list = new List<T>(base.Items);
-                SerializableList<T>.Serialize<List<T>>(list, writer, SerializableList<T>.GetExtraTypesInAssembly(typeof(T)));
+                Serialize(list, writer, GetExtraTypesInAssembly(typeof(T)));
             }
 
             public void ReadXml(XmlReader reader)
@@ -48,7 +48,7 @@ namespace LootGrinder.Utility
                     return;
                 }
                 reader.ReadStartElement();
-                List<T> list = SerializableList<T>.Deserialize<List<T>>(reader.ReadSubtree(), SerializableList<T>.GetExtraTypesInAssembly(typeof(T)));
+                List<T> list = Deserialize<List<T>>(reader.ReadSubtree(), GetExtraTypesInAssembly(typeof(T)));
                 reader.ReadEndElement();
                 foreach (T t in list)
                 {

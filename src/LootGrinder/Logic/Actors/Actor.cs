@@ -143,55 +143,55 @@ namespace LootGrinder.Logic.Actors {
 
         protected ActionComponent SetAction() {
             ActionComponent component = new ActionComponent(this);
-            components[ComponentType.ACTION] = component as ClassComponent;
+            components[ComponentType.ACTION] = component;
             return component;
         }
 
         protected ATBComponent SetATB() {
             ATBComponent component = new ATBComponent(this);
-            components[ComponentType.ATB] = component as ClassComponent;
+            components[ComponentType.ATB] = component;
             return component;
         }
 
         protected AttributesHeroComponent SetAttributeHero(short agility, short strength, short vitality, short magic) {
             AttributesHeroComponent component = new AttributesHeroComponent(this, agility, strength, vitality, magic);
-            components[ComponentType.ATTRIBUTES_HERO] = component as ClassComponent;
+            components[ComponentType.ATTRIBUTES_HERO] = component;
             return component;
         }
 
         protected AttributesMonsterComponent SetAttributeMonster(Monster monster) {
             AttributesMonsterComponent component = new AttributesMonsterComponent(this, monster);
-            components[ComponentType.ATTRIBUTES_MONSTER] = component as ClassComponent;
+            components[ComponentType.ATTRIBUTES_MONSTER] = component;
             return component;
         }
 
         protected BoundingComponent SetBounding(Point dimension) {
             BoundingComponent component = new BoundingComponent(this, dimension);
-            components[ComponentType.BOUNDING] = component as ClassComponent;
+            components[ComponentType.BOUNDING] = component;
             return component;
         }
 
         protected EquipmentComponent SetEquipment() {
             EquipmentComponent component = new EquipmentComponent(this);
-            components[ComponentType.EQUIPMENT] = component as ClassComponent;
+            components[ComponentType.EQUIPMENT] = component;
             return component;
         }
 
         protected PositionComponent SetPosition(Vector2 pos) {
             PositionComponent component = new PositionComponent(this, pos);
-            components[ComponentType.POSITION] = component as ClassComponent;
+            components[ComponentType.POSITION] = component;
             return component;
         }
 
         protected SpriteComponent SetSprite(string asset, Point frameSize) {
             SpriteComponent component = new SpriteComponent(this, asset, frameSize);
-            components[ComponentType.SPRITE] = component as ClassComponent;
+            components[ComponentType.SPRITE] = component;
             return component;
         }
 
         protected StatusComponent SetStatus() {
             StatusComponent component = new StatusComponent(this);
-            components[ComponentType.STATUS] = component as ClassComponent;
+            components[ComponentType.STATUS] = component;
             return component;
         }
 

@@ -252,7 +252,7 @@ namespace LootGrinder.Logic.Actors
 
                 if (LogicCore.Instance.ExistingSaveVersion == 1)
                 {
-                    jobExperience[type].CurrentExperience = (short)reader.ReadByte();
+                    jobExperience[type].CurrentExperience = reader.ReadByte();
                 }
                 else
                 {

@@ -70,10 +70,10 @@ namespace LootGrinder.Logic.ClassComponents
             Vitality    = vitality;
             Magic       = magic;
 
-            MaxHitPoints    = (short)((ExperienceCalculator.BaseHP[(int)this.owner.Level] * (EffectiveVitality + 32)) / 32);
+            MaxHitPoints    = (short)((ExperienceCalculator.BaseHP[this.owner.Level] * (EffectiveVitality + 32)) / 32);
             CurrentHitPoints = EffectiveMaxHitPoints;
 
-            MaxMagicPoints      = (short)((ExperienceCalculator.BaseMP[(int)this.owner.Level] * (EffectiveMagic + 32)) / 32);
+            MaxMagicPoints      = (short)((ExperienceCalculator.BaseMP[this.owner.Level] * (EffectiveMagic + 32)) / 32);
             CurrentMagicPoints  = EffectiveMaxMagicPoints;
         }
 

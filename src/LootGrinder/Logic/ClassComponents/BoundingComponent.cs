@@ -28,8 +28,8 @@ namespace LootGrinder.Logic.ClassComponents
         }
         public void Write(BinaryWriter writer)
         {
-            writer.Write((int)dim.X);
-            writer.Write((int)dim.Y);
+            writer.Write(dim.X);
+            writer.Write(dim.Y);
         }
         public void Read(BinaryReader reader)
         {

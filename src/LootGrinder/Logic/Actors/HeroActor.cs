@@ -98,7 +98,7 @@ namespace LootGrinder.Logic.Actors
 
             // Setup the job experience table.
             // Start at 1 in order to skip JobType.NONE.
-            for (int i = 1; i < 5; ++i)
+            for (int i = 1; i < (int)JobType.END; ++i)
             {
                 Job job = Job.JobTypeToJob((JobType)i);
                 jobExperience.Add((JobType)i, job);
@@ -534,7 +534,7 @@ namespace LootGrinder.Logic.Actors
                     GetSprite().CurrentAnimation.AnimType != Graphics.Animations.AnimationType.DEAD)
                 {
                     helper = new Animation.AnimationHelper();
-                    helper.Rotation = 1.5707964f;
+                    helper.Rotation = Microsoft.Xna.Framework.MathHelper.PiOver2;
                     helper.Translation = new Microsoft.Xna.Framework.Vector2(-48, -33);
 
                     // Why check for IsAnimationWaiting? Well, we don't want to trigger this event when the Actor runs back
@@ -558,7 +558,7 @@ namespace LootGrinder.Logic.Actors
                 GetSprite().CurrentAnimation.AnimType == Graphics.Animations.AnimationType.RUN)
             {
                 helper = new Animation.AnimationHelper();
-                helper.Rotation = 1.5707964f;
+                helper.Rotation = Microsoft.Xna.Framework.MathHelper.PiOver2;
                 helper.Translation = new Microsoft.Xna.Framework.Vector2(-48, -33);
 
                 currentAction = HeroBattleTypes.NONE;

@@ -699,7 +699,7 @@ namespace LootGrinder.Logic.Battles
             hero.GetStatus().ClearAllStatus();
         }
 
-        private void HandleMonsterDead(MonsterActor hero)
+        private void HandleMonsterDead(MonsterActor monster)
         {            
         }
 

@@ -90,9 +90,9 @@ namespace LootGrinder.Logic.ClassComponents
             }
         }
 
-        public void Draw(GameTime gameTime, ref SpriteBatch spriteBatch, Vector2 position, Color alpha, float layerDepth)
+        public void Draw(GameTime gameTime, ref SpriteBatch spriteBatch, Vector2 position, Color color, float layerDepth)
         {
-            Draw(gameTime, ref spriteBatch, position, layerDepth, alpha);
+            Draw(gameTime, ref spriteBatch, position, layerDepth, color);
         }
 
         public void Draw(GameTime gameTime, ref SpriteBatch spriteBatch, Vector2 position, float layerDepth, Color color)

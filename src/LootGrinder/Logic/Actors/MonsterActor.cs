@@ -87,8 +87,7 @@ namespace LootGrinder.Logic.Actors {
             Name = reader.ReadString();
             Level = reader.ReadByte();
             monster = Monsters.Beastiary.Monsters[reader.ReadString()];
-            string formationRaw = reader.ReadString();
-            formationPosition = (FormationPositions)Enum.Parse(typeof(FormationPositions), formationRaw, true);
+            formationPosition = (FormationPositions)Enum.Parse(typeof(FormationPositions), reader.ReadString(), true);
             robbed = reader.ReadBoolean();
 
             GetPosition().Read(reader);

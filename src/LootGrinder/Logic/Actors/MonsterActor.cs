@@ -86,7 +86,7 @@ namespace LootGrinder.Logic.Actors {
         public void Read(BinaryReader reader) {
             Name = reader.ReadString();
             Level = reader.ReadByte();
-            monster = Monsters.Beastiary.Monsters[reader.ReadString()];
+            monster = Beastiary.Monsters[reader.ReadString()];
             formationPosition = (FormationPositions)Enum.Parse(typeof(FormationPositions), reader.ReadString(), true);
             robbed = reader.ReadBoolean();
 

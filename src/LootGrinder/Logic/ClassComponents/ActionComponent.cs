@@ -705,7 +705,7 @@ namespace LootGrinder.Logic.ClassComponents
             }
         }
 
-        private void HandleEvents(LootGrinder.Logic.Events.Event evt)
+        private void HandleEvents(Event evt)
         {
             switch (evt.EventType)
             {

@@ -153,7 +153,7 @@ namespace LootGrinder.Logic.ClassComponents
             {
                 owner.GetStatus().RemoveStatus(StatusType.SLEEP);
                 owner.GetSprite().PlayAnimation(new LootGrinder.Graphics.Animations.Animation(LootGrinder.Graphics.Animations.AnimationType.NORMAL, new LootGrinder.Graphics.Animations.Animation.AnimationHelper()));
-                (owner as LootGrinder.Logic.Actors.HeroActor).SetIdleAnimation();
+                (owner as HeroActor).SetIdleAnimation();
             }
 
             if (CurrentHitPoints <= 0)

@@ -419,15 +419,15 @@ namespace LootGrinder.Logic.Battles.Formulas {
 
             short healingReduce = (short)(spell.Attack + 
                                 (UtilityMath.RandomInt(0, (spell.Attack / 8))));
-            short attakcerLv = 0;
+            short attackerLv = 0;
             if (isAttackerHero)
             {
-                attakcerLv = (short)(
+                attackerLv = (short)(
                     (attackerHero.Level * attackerHero.GetAttributeHero().EffectiveMagic / 256) + 4);
             } 
             else
             {
-                attakcerLv = (short)(
+                attackerLv = (short)(
                     (attackerMonster.Level * 
                         attackerMonster.GetAttributeMonster().MagicPower / 256) + 4);
             }
@@ -436,7 +436,7 @@ namespace LootGrinder.Logic.Battles.Formulas {
 
             AttackCalculator.CalculateSpellModifiers(spell, targetCount, ref healingReduce);
 
-            short damage = (short)(Math.Min((healingReduce - targetDefense) * attakcerLv, 9999) * -1);
+            short damage = (short)(Math.Min((healingReduce - targetDefense) * attackerLv, 9999) * -1);
             if (damage > 0)
             {
                 damage = 0;
@@ -510,15 +510,15 @@ namespace LootGrinder.Logic.Battles.Formulas {
 
             short healingReduce = (short)(spell.Attack + 
                                 (UtilityMath.RandomInt(0, (spell.Attack / 8))));
-            short attakcerLv = 0;
+            short attackerLv = 0;
             if (isAttackerHero)
             {
-                attakcerLv = (short)(
+                attackerLv = (short)(
                     (attackerHero.Level * attackerHero.GetAttributeHero().EffectiveMagic / 256) + 4);
             } 
             else
             {
-                attakcerLv = (short)(
+                attackerLv = (short)(
                     (attackerMonster.Level * 
                         attackerMonster.GetAttributeMonster().MagicPower / 256) + 4);
             }
@@ -551,7 +551,7 @@ namespace LootGrinder.Logic.Battles.Formulas {
 
             AttackCalculator.CalculateSpellModifiers(spell, targetCount, ref healingReduce);
 
-            healingStat = (short)(Math.Min(9999, targetCount == 1 ? healingStat : (healingReduce - targetDefense) * attakcerLv) * -1);
+            healingStat = (short)(Math.Min(9999, targetCount == 1 ? healingStat : (healingReduce - targetDefense) * attackerLv) * -1);
             if (healingStat > 0)
             {
                 healingStat = 0;
@@ -1029,10 +1029,10 @@ namespace LootGrinder.Logic.Battles.Formulas {
                                 out targetMonster);
 
             short healingReduce = item.Attack;
-            short attakcerLv = 1;
+            short attackerLv = 1;
             short targetDefense = 0;
 
-            short healingStat = (short)Math.Min(9999, (healingReduce - targetDefense) * attakcerLv);
+            short healingStat = (short)Math.Min(9999, (healingReduce - targetDefense) * attackerLv);
             Color colorReduce = Color.LightGreen;
             if (target is MonsterActor &&
                 ((MonsterActor)target).Monster.CreatureCat == Monster.CreatureType.UNDEAD)
@@ -1062,10 +1062,10 @@ namespace LootGrinder.Logic.Battles.Formulas {
                                 out targetMonster);
 
             short healingReduce = item.Attack;
-            short attakcerLv = 1;
+            short attackerLv = 1;
             short targetDefense = 0;
 
-            short healingStat = (short)Math.Min(9999, (healingReduce - targetDefense) * attakcerLv);
+            short healingStat = (short)Math.Min(9999, (healingReduce - targetDefense) * attackerLv);
             Color colorReduce = Color.LightGreen;
 
             TaskletManager.Instance.AddTasklet(new TaskletParticleEffect(item.ParticleType, target));

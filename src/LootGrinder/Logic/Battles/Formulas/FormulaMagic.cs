@@ -1091,7 +1091,7 @@ namespace LootGrinder.Logic.Battles.Formulas {
                                 out targetMonster);
 
             short HPIncrease = 0;
-            short attackerLevel = 0;
+            short MPIncrease = 0;
             if (item.Name.ToLower() == "elixir")
             {
                 if (isTargetHero)
@@ -1118,11 +1118,11 @@ namespace LootGrinder.Logic.Battles.Formulas {
             {
                 if (isTargetHero)
                 {
-                    attackerLevel = target.GetAttributeHero().EffectiveMaxMagicPoints;
+                    MPIncrease = target.GetAttributeHero().EffectiveMaxMagicPoints;
                 }
                 else
                 {
-                    attackerLevel = target.GetAttributeMonster().MaxMagicPoints;
+                    MPIncrease = target.GetAttributeMonster().MaxMagicPoints;
                 }
             }
 
@@ -1130,7 +1130,7 @@ namespace LootGrinder.Logic.Battles.Formulas {
 
             TaskletManager.Instance.AddTasklet(new TaskletParticleEffect(item.ParticleType, target));
             TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(HPIncrease, true, target, colorReduce));
-            TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(attackerLevel, false, target, colorReduce));
+            TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(MPIncrease, false, target, colorReduce));
         }
 
         private static void ParseParticipants(Actor attacker,

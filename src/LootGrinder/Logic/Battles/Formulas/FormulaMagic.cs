@@ -417,7 +417,7 @@ namespace LootGrinder.Logic.Battles.Formulas {
                 }
             }
 
-            short healingReduce = (short)(spell.Attack + 
+            short healingPower = (short)(spell.Attack + 
                                 (UtilityMath.RandomInt(0, (spell.Attack / 8))));
             short attackerLv = 0;
             if (isAttackerHero)
@@ -434,9 +434,9 @@ namespace LootGrinder.Logic.Battles.Formulas {
             
             short targetDefense = 0;
 
-            AttackCalculator.CalculateSpellModifiers(spell, targetCount, ref healingReduce);
+            AttackCalculator.CalculateSpellModifiers(spell, targetCount, ref healingPower);
 
-            short damage = (short)(Math.Min((healingReduce - targetDefense) * attackerLv, 9999) * -1);
+            short damage = (short)(Math.Min((healingPower - targetDefense) * attackerLv, 9999) * -1);
             if (damage > 0)
             {
                 damage = 0;
@@ -508,7 +508,7 @@ namespace LootGrinder.Logic.Battles.Formulas {
                 }
             }
 
-            short healingReduce = (short)(spell.Attack + 
+            short healingPower = (short)(spell.Attack + 
                                 (UtilityMath.RandomInt(0, (spell.Attack / 8))));
             short attackerLv = 0;
             if (isAttackerHero)
@@ -549,9 +549,9 @@ namespace LootGrinder.Logic.Battles.Formulas {
                 }
             }
 
-            AttackCalculator.CalculateSpellModifiers(spell, targetCount, ref healingReduce);
+            AttackCalculator.CalculateSpellModifiers(spell, targetCount, ref healingPower);
 
-            healingStat = (short)(Math.Min(9999, targetCount == 1 ? healingStat : (healingReduce - targetDefense) * attackerLv) * -1);
+            healingStat = (short)(Math.Min(9999, targetCount == 1 ? healingStat : (healingPower - targetDefense) * attackerLv) * -1);
             if (healingStat > 0)
             {
                 healingStat = 0;
@@ -1028,11 +1028,11 @@ namespace LootGrinder.Logic.Battles.Formulas {
                                 out targetHero,
                                 out targetMonster);
 
-            short healingReduce = item.Attack;
+            short healingPower = item.Attack;
             short attackerLv = 1;
             short targetDefense = 0;
 
-            short healingStat = (short)Math.Min(9999, (healingReduce - targetDefense) * attackerLv);
+            short healingStat = (short)Math.Min(9999, (healingPower - targetDefense) * attackerLv);
             Color colorReduce = Color.LightGreen;
             if (target is MonsterActor &&
                 ((MonsterActor)target).Monster.CreatureCat == Monster.CreatureType.UNDEAD)
@@ -1061,11 +1061,11 @@ namespace LootGrinder.Logic.Battles.Formulas {
                                 out targetHero,
                                 out targetMonster);
 
-            short healingReduce = item.Attack;
+            short healingPower = item.Attack;
             short attackerLv = 1;
             short targetDefense = 0;
 
-            short healingStat = (short)Math.Min(9999, (healingReduce - targetDefense) * attackerLv);
+            short healingStat = (short)Math.Min(9999, (healingPower - targetDefense) * attackerLv);
             Color colorReduce = Color.LightGreen;
 
             TaskletManager.Instance.AddTasklet(new TaskletParticleEffect(item.ParticleType, target));

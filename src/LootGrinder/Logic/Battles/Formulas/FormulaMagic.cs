@@ -219,25 +219,25 @@ namespace LootGrinder.Logic.Battles.Formulas {
                 damage = 0;
             }
 
-            Color colorReduce = Color.White;
+            Color pointsColor = Color.White;
             if (isAbsorb)
             {
                 damage *= -1;
-                colorReduce = Color.LightGreen;
+                pointsColor = Color.LightGreen;
             }
 
             if (!reflected)
             {
                 TaskletManager.Instance.AddTasklet(new TaskletSound(spell.Sound));
                 TaskletManager.Instance.AddTasklet(new TaskletParticleEffect(spell.ParticleType, target));
-                TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(damage, true, target, colorReduce));
+                TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(damage, true, target, pointsColor));
             }
             else
             {
                 TaskletManager.Instance.AddTasklet(new TaskletSound("reflect"));
                 TaskletManager.Instance.AddTasklet(new TaskletSound(spell.Sound));
                 TaskletManager.Instance.AddTasklet(new TaskletDelay(800, new TaskletParticleEffect(spell.ParticleType, target)));
-                TaskletManager.Instance.AddTasklet(new TaskletDelay(1000, new TaskletPointsBounce(damage, true, target, colorReduce)));
+                TaskletManager.Instance.AddTasklet(new TaskletDelay(1000, new TaskletPointsBounce(damage, true, target, pointsColor)));
             }
         }
 
@@ -356,25 +356,25 @@ namespace LootGrinder.Logic.Battles.Formulas {
             int duration = AttackCalculator.CalculateDuration(attacker, target, spell);
             target.GetStatus().InflictStatus(spell.Status, duration);
             
-            Color colorReduce = Color.White;
+            Color pointsColor = Color.White;
             if (isAbsorb)
             {
                 damage *= -1;
-                colorReduce = Color.LightGreen;
+                pointsColor = Color.LightGreen;
             }
 
             if (!reflected)
             {
                 TaskletManager.Instance.AddTasklet(new TaskletSound(spell.Sound));
                 TaskletManager.Instance.AddTasklet(new TaskletParticleEffect(spell.ParticleType, target));
-                TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(damage, true, target, colorReduce));
+                TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(damage, true, target, pointsColor));
             }
             else
             {
                 TaskletManager.Instance.AddTasklet(new TaskletSound("reflect"));
                 TaskletManager.Instance.AddTasklet(new TaskletSound(spell.Sound));
                 TaskletManager.Instance.AddTasklet(new TaskletDelay(800, new TaskletParticleEffect(spell.ParticleType, target)));
-                TaskletManager.Instance.AddTasklet(new TaskletDelay(1000, new TaskletPointsBounce(damage, true, target, colorReduce)));
+                TaskletManager.Instance.AddTasklet(new TaskletDelay(1000, new TaskletPointsBounce(damage, true, target, pointsColor)));
             }
         }
 
@@ -447,25 +447,25 @@ namespace LootGrinder.Logic.Battles.Formulas {
             {
                 isPositive = false;
             }
-            Color colorReduce = Color.White;
+            Color pointsColor = Color.White;
             if (isPositive)
             {
                 damage *= -1;
-                colorReduce = Color.LightGreen;
+                pointsColor = Color.LightGreen;
             }
 
             if (!reflected)
             {
                 TaskletManager.Instance.AddTasklet(new TaskletSound(spell.Sound));
                 TaskletManager.Instance.AddTasklet(new TaskletParticleEffect(spell.ParticleType, target));
-                TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(damage, true, target, colorReduce));
+                TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(damage, true, target, pointsColor));
             }
             else
             {
                 TaskletManager.Instance.AddTasklet(new TaskletSound("reflect"));
                 TaskletManager.Instance.AddTasklet(new TaskletSound(spell.Sound));
                 TaskletManager.Instance.AddTasklet(new TaskletDelay(800, new TaskletParticleEffect(spell.ParticleType, target)));
-                TaskletManager.Instance.AddTasklet(new TaskletDelay(1000, new TaskletPointsBounce(damage, true, target, colorReduce)));
+                TaskletManager.Instance.AddTasklet(new TaskletDelay(1000, new TaskletPointsBounce(damage, true, target, pointsColor)));
             }
         }
 
@@ -562,25 +562,25 @@ namespace LootGrinder.Logic.Battles.Formulas {
             {
                 isPositive = false;
             }
-            Color colorReduce = Color.White;
+            Color pointsColor = Color.White;
             if (isPositive)
             {
                 healingStat *= -1;
-                colorReduce = Color.LightGreen;
+                pointsColor = Color.LightGreen;
             }
 
             if (!reflected)
             {
                 TaskletManager.Instance.AddTasklet(new TaskletSound(spell.Sound));
                 TaskletManager.Instance.AddTasklet(new TaskletParticleEffect(spell.ParticleType, target));
-                TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(healingStat, true, target, colorReduce));
+                TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(healingStat, true, target, pointsColor));
             }
             else
             {
                 TaskletManager.Instance.AddTasklet(new TaskletSound("reflect"));
                 TaskletManager.Instance.AddTasklet(new TaskletSound(spell.Sound));
                 TaskletManager.Instance.AddTasklet(new TaskletDelay(800, new TaskletParticleEffect(spell.ParticleType, target)));
-                TaskletManager.Instance.AddTasklet(new TaskletDelay(1000, new TaskletPointsBounce(healingStat, true, target, colorReduce)));
+                TaskletManager.Instance.AddTasklet(new TaskletDelay(1000, new TaskletPointsBounce(healingStat, true, target, pointsColor)));
             }
         }
 
@@ -1033,16 +1033,16 @@ namespace LootGrinder.Logic.Battles.Formulas {
             short targetDefense = 0;
 
             short healingStat = (short)Math.Min(9999, (healingPower - targetDefense) * attackerLv);
-            Color colorReduce = Color.LightGreen;
+            Color pointsColor = Color.LightGreen;
             if (target is MonsterActor &&
                 ((MonsterActor)target).Monster.CreatureCat == Monster.CreatureType.UNDEAD)
             {
-                colorReduce = Color.White;
+                pointsColor = Color.White;
                 healingStat *= -1;
             }
 
             TaskletManager.Instance.AddTasklet(new TaskletParticleEffect(item.ParticleType, target));
-            TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(healingStat, true, target, colorReduce));
+            TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(healingStat, true, target, pointsColor));
         }
 
         public static void MPPotions(Actor attacker, Actor target, object supplement)
@@ -1066,10 +1066,10 @@ namespace LootGrinder.Logic.Battles.Formulas {
             short targetDefense = 0;
 
             short healingStat = (short)Math.Min(9999, (healingPower - targetDefense) * attackerLv);
-            Color colorReduce = Color.LightGreen;
+            Color pointsColor = Color.LightGreen;
 
             TaskletManager.Instance.AddTasklet(new TaskletParticleEffect(item.ParticleType, target));
-            TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(healingStat, false, target, colorReduce));
+            TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(healingStat, false, target, pointsColor));
         }
 
         public static void HPMPPotions(Actor attacker, Actor target, object supplement)
@@ -1126,11 +1126,11 @@ namespace LootGrinder.Logic.Battles.Formulas {
                 }
             }
 
-            Color colorReduce = Color.LightGreen;
+            Color pointsColor = Color.LightGreen;
 
             TaskletManager.Instance.AddTasklet(new TaskletParticleEffect(item.ParticleType, target));
-            TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(HPIncrease, true, target, colorReduce));
-            TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(MPIncrease, false, target, colorReduce));
+            TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(HPIncrease, true, target, pointsColor));
+            TaskletManager.Instance.AddTasklet(new TaskletPointsBounce(MPIncrease, false, target, pointsColor));
         }
 
         private static void ParseParticipants(Actor attacker,

@@ -314,7 +314,7 @@ namespace LootGrinder.Logic.Battles.Formulas
                     Microsoft.Xna.Framework.Color.White)); //Default damage color is white. 
                 return;
             }
-            short weaponAttackPower = (short)(weapon.Attack + UtilityMath.RandomInt(0, (int)weapon.Attack) / 8);
+            short weaponAttackPower = (short)(weapon.Attack + UtilityMath.RandomInt(0, weapon.Attack) / 8);
             short strAndLevelMod = (short)(source.Level * source.GetAttributeHero().EffectiveStrength / 128 + 2); //(Next Strength*Level/128) + 2
             short targetDefense = 0;
             if (targetIsMonster)
@@ -400,7 +400,7 @@ namespace LootGrinder.Logic.Battles.Formulas
                     Microsoft.Xna.Framework.Color.White)); //Default damage color is white. 
                 return;
             }
-            short weaponAttackPower = (short)(weapon.Attack / 2 + UtilityMath.RandomInt(0, (int)weapon.Attack));
+            short weaponAttackPower = (short)(weapon.Attack / 2 + UtilityMath.RandomInt(0, weapon.Attack));
             short strAndLevelMod = (short)(source.Level * source.GetAttributeHero().EffectiveStrength / 128 + 2); //(Next Strength*Level/128) + 2
             short targetDefense = 0;
             if (targetIsMonster)
@@ -860,7 +860,7 @@ namespace LootGrinder.Logic.Battles.Formulas
                     Microsoft.Xna.Framework.Color.White)); //Default damage color is white. 
                 return;
             }
-            short weaponAttackPower = (short)(weapon.Attack / 2 + UtilityMath.RandomInt(0, (int)weapon.Attack));
+            short weaponAttackPower = (short)(weapon.Attack / 2 + UtilityMath.RandomInt(0, weapon.Attack));
             short strAndLevelMod = (short)(source.Level * source.GetAttributeHero().EffectiveStrength / 128 + 2); //(Next Strength*Level/128) + 2
             short targetDefense = 0;
             if (targetIsMonster)
@@ -956,7 +956,7 @@ namespace LootGrinder.Logic.Battles.Formulas
                     Microsoft.Xna.Framework.Color.White)); //Default damage color is white. 
                 return;
             }
-            short weaponAttackPower = (short)(UtilityMath.RandomInt(0, (int)weapon.Attack) * 2);
+            short weaponAttackPower = (short)(UtilityMath.RandomInt(0, weapon.Attack) * 2);
             short magAndLevelMod = (short)(source.Level * source.GetAttributeHero().EffectiveMagic / 256 + 2); //(Next Magic/2*Level/128) + 2
             short targetDefense = 0;
             if (targetIsMonster)
@@ -1033,7 +1033,7 @@ namespace LootGrinder.Logic.Battles.Formulas
                     Microsoft.Xna.Framework.Color.White)); //Default damage color is white. 
                 return;
             }
-            short weaponAttackPower = (short)(weapon.Attack / 2 + UtilityMath.RandomInt(0, (int)weapon.Attack));
+            short weaponAttackPower = (short)(weapon.Attack / 2 + UtilityMath.RandomInt(0, weapon.Attack));
             short strAndLevelMod = (short)(source.Level * source.GetAttributeHero().EffectiveStrength / 128 + 2); //(Next Strength*Level/128) + 2
             short targetDefense = 0;
             if (targetIsMonster)

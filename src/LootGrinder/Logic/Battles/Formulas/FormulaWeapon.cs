@@ -795,7 +795,7 @@ namespace LootGrinder.Logic.Battles.Formulas
             }
             // Bells do not Miss
             short weaponAttackPower = (short)(weapon.Attack / 2 + UtilityMath.RandomInt(0, weapon.Attack / 2));
-            short MagAndSpeedAndLevelMod = (short)(source.Level * source.GetAttributeHero().EffectiveMagic / 128 + source.Level * source.GetAttributeHero().EffectiveAgility / 128 + 2);
+            short magAndSpeedAndLevelMod = (short)(source.Level * source.GetAttributeHero().EffectiveMagic / 128 + source.Level * source.GetAttributeHero().EffectiveAgility / 128 + 2);
             short targetDefense = 0;
             if (targetIsMonster)
             {
@@ -807,14 +807,14 @@ namespace LootGrinder.Logic.Battles.Formulas
             }
             if (target.GetStatus().HasAegis)
             {
-                MagAndSpeedAndLevelMod /= 2;
+                magAndSpeedAndLevelMod /= 2;
             }
             if (target.GetStatus().HasToad)
             {
                 targetDefense = 0;
             }
             // min(((WPWR+rand()%(RPWR+1))-DEF)*(MAG*Level/128+Speed*Level/128+2)
-            short damage = (short)(Math.Min(((weaponAttackPower - targetDefense) * MagAndSpeedAndLevelMod), 9999) * -1);
+            short damage = (short)(Math.Min(((weaponAttackPower - targetDefense) * magAndSpeedAndLevelMod), 9999) * -1);
             if (damage > 0)
             {
                 damage = 0;

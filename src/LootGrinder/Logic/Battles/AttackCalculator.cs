@@ -209,15 +209,15 @@ namespace LootGrinder.Logic.Battles {
             return modifier;
         }
 
-        public static void CalculateCommandModifiers(Actor attacker, Actor target, ref short attack, ref short M, ref short defense) {
+        public static void CalculateCommandModifiers(Actor attacker, Actor target, ref short attack, ref short multiplier, ref short defense) {
             if (target is HeroActor) {
                 HeroActor heroTarget = (HeroActor)target;
                 if (heroTarget.CurrentAction == HeroBattleTypes.DEFEND) {
-                    M = (short)(M / 2);
+                    multiplier = (short)(multiplier / 2);
                 }
 
                 if (heroTarget.UsingAbility(LootGrinder.Logic.Jobs.Abilities.JobAbilityTypes.FORTIFY)) {
-                   M = 0;
+                   multiplier = 0;
                 }
             }
         }

@@ -206,7 +206,7 @@ namespace LootGrinder.Logic.Battles.Formulas
             }
             else if (monsterAttacker.Monster.SpecialtyEffect == SpecialtyEffects.DAMAGE_1_5)
             {
-                attack += (short)((attack / 2));
+                attack += (short)(attack / 2);
             }
 
             AttackCalculator.CalculateElementalModifiers(attacker, target, ElementType.NONE, ref attack, ref defense);

@@ -133,9 +133,9 @@ namespace LootGrinder.Logic.Spells
 
             spells.Sort(new PriceLowToHighComparer());
 
-            if (spells.Count > COST_REDUCTION_RATIO)
+            if (spells.Count > 10)
             {
-                spells.RemoveRange(COST_REDUCTION_RATIO, spells.Count - COST_REDUCTION_RATIO);
+                spells.RemoveRange(10, spells.Count - 10);
             }
 
             return spells;

@@ -82,14 +82,14 @@ namespace LootGrinder.Logic.Spells
         {
             List<Spell> spells = new List<Spell>();
 
-            int maxLevel = 0;
+            int averageLevel = 0;
 
             foreach (HeroActor hero in Player.Instance.Heroes)
             {
-                maxLevel += hero.Level;
+                averageLevel += hero.Level;
             }
 
-            maxLevel /= 4;
+            averageLevel /= 4;
             int expensiveSpell = 0;
 
             foreach (Spell spell in Player.Instance.Inventory.Spells)
@@ -116,7 +116,7 @@ namespace LootGrinder.Logic.Spells
                                 spells.Add(spell);
                                 length++;
                             }
-                            else if (spell.BuyPrice <= (maxLevel * 2700))
+                            else if (spell.BuyPrice <= (averageLevel * 2700))
                             {
                                 spells.Add(spell);
                                 length++;

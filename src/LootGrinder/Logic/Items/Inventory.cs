@@ -35,7 +35,7 @@ namespace LootGrinder.Logic.Items
         }
         public void AddItem(Item item)
         {
-            AddItem(item, (Int16)1);
+            AddItem(item, 1);
         }
         public void AddItem(Item item, Int16 count)
         {
@@ -51,7 +51,7 @@ namespace LootGrinder.Logic.Items
         }
         public void RemoveItem(Item item)
         {
-            RemoveItem(item, (Int16)1);
+            RemoveItem(item, 1);
         }
         public void RemoveItem(Item item, Int16 count)
         {

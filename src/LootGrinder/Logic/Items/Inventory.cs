@@ -310,7 +310,7 @@ namespace LootGrinder.Logic.Items
                 // Since player has no job, we assume every weapon is acceptable
                 if (category == "lefthand" || category == "righthand")
                 {
-                    for (int i = 2; i < 14; i++)
+                    for (int i = (int)Weapon.WeaponType.SWORD; i < (int)Weapon.WeaponType.END; i++)
                     {
                         weaponCats.Add((Weapon.WeaponType)i);
                         armorCats.Add(Armor.ArmorType.SHIELD);

@@ -84,13 +84,13 @@ namespace LootGrinder.Logic.Jobs
         {
             switch (jobType)
             {
-                case Jobs.JobType.DIAMOND_WIZARD:
+                case JobType.DIAMOND_WIZARD:
                     return new JobDiamondWizard();
-                case Jobs.JobType.PEARL_WIZARD:
+                case JobType.PEARL_WIZARD:
                     return new JobPearlWizard();
-                case Jobs.JobType.THIEF:
+                case JobType.THIEF:
                     return new JobThief();
-                case Jobs.JobType.WARRIOR:
+                case JobType.WARRIOR:
                     return new JobWarrior();                
             }
             return null;
@@ -101,7 +101,7 @@ namespace LootGrinder.Logic.Jobs
     public class JobWarrior : Job
     {
         #region Properties
-        public override JobType JobType { get { return Jobs.JobType.WARRIOR; } }
+        public override JobType JobType { get { return JobType.WARRIOR; } }
         #endregion Properties
 
         #region Constructor

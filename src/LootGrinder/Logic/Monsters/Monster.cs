@@ -126,6 +126,6 @@ namespace LootGrinder.Logic.Monsters
         public string StealRare { get; set; }
 
         public string TextureFile { get; set; }
-        public Microsoft.Xna.Framework.Rectangle TextureFrame { get; set; }
+        public Rectangle TextureFrame { get; set; }
     }
 }

@@ -49,7 +49,7 @@ namespace LootGrinder.Logic.Jobs.Abilities
             owner.GetAttributeHero().ChangeMagicPoints(0);
         }
 
-        public override void EnqueueActions(Actors.HeroActor hero, List<Actor> targets) { }
+        public override void EnqueueActions(HeroActor hero, List<Actor> targets) { }
 
         public override void Write(BinaryWriter writer)
         {

@@ -21,8 +21,8 @@ namespace LootGrinder.Logic.Jobs.Abilities
 
         public override string Description() { return "Enemies prefer to target this hero"; }
 
-        public override void OnEquip(Actors.HeroActor owner) { }
-        public override void OnUnEquip(Actors.HeroActor owner) { }
+        public override void OnEquip(HeroActor owner) { }
+        public override void OnUnEquip(HeroActor owner) { }
 
         public override void EnqueueActions(HeroActor hero, List<Actor> targets) { }
 

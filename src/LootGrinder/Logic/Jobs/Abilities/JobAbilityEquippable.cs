@@ -73,14 +73,14 @@ namespace LootGrinder.Logic.Jobs.Abilities {
             // String
             descriptionText = reader.ReadString();
 
-            int weaponCount = Convert.ToInt32(reader.ReadInt32());
+            int weaponCount = reader.ReadInt32();
             for(int i = 0; i < weaponCount; i++) {
                 string weapon = reader.ReadString();
                 WeaponType weaponType = (WeaponType)Enum.Parse(typeof(WeaponType), weapon, true);
                 equippableWeapons.Add(weaponType);
             }
 
-            int armorCount = Convert.ToInt32(reader.ReadInt32());
+            int armorCount = reader.ReadInt32();
             for(int i = 0; i < armorCount; i++) {
                 string armor = reader.ReadString();
                 ArmorType armorType = (ArmorType)Enum.Parse(typeof(ArmorType), armor, true);

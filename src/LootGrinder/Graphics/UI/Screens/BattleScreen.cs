@@ -716,50 +716,50 @@ namespace LootGrinder.Graphics.UI.Screens
                         return;
                     }
 
-					bool hasAbility1 = true;
+					bool lacksAbility1 = true;
 					if ((currentReadyHero.Ability1 != null) && (currentReadyHero.Ability1.ActionButtonFrame != Rectangle.Empty))
 					{
-						hasAbility1 = false; // swapped
+						lacksAbility1 = false;
 					}
 
-					bool hasAbility2 = true;
+					bool lacksAbility2 = true;
 					if ((currentReadyHero.Ability2 != null) && (currentReadyHero.Ability2.ActionButtonFrame != Rectangle.Empty))
 					{
-						hasAbility2 = false; // swapped
+						lacksAbility2 = false;
 					}
 
 					int ability2 = 2;
-					if (hasAbility1)
+					if (lacksAbility1)
 					{
 						ability2--;
 					}
 
 					int item = 3;
-					if (hasAbility1)
+					if (lacksAbility1)
 					{
 						item--;
 					}
-					if (hasAbility2)
+					if (lacksAbility2)
 					{
 						item--;
 					}
 
 					int defend = 4;
-					if (hasAbility1)
+					if (lacksAbility1)
 					{
 						defend--;
 					}
-					if (hasAbility2)
+					if (lacksAbility2)
 					{
 						defend--;
 					}
 
 					int run = 5;
-					if (hasAbility1)
+					if (lacksAbility1)
 					{
 						run--;
 					}
-					if (hasAbility2)
+					if (lacksAbility2)
 					{
 						run--;
 					}
@@ -792,33 +792,33 @@ namespace LootGrinder.Graphics.UI.Screens
                         {
                             cursorIndex = (int) CursorID.ATTACK;
                         }
-                        else if ((cursorIndex == (int) CursorID.ABILITY1) && (!hasAbility1))
+                        else if ((cursorIndex == (int) CursorID.ABILITY1) && (!lacksAbility1))
                         {
                             cursorIndex = defend;
                         }
-                        else if ((cursorIndex == defend) && (!hasAbility1))
+                        else if ((cursorIndex == defend) && (!lacksAbility1))
                         {
                             cursorIndex = (int) CursorID.ABILITY1;
                         }
-                        else if ((cursorIndex == defend) && (hasAbility1))
+                        else if ((cursorIndex == defend) && (lacksAbility1))
                         {
                             cursorIndex = (int) CursorID.ATTACK;
                         }
-                        else if ((cursorIndex == (int) CursorID.ABILITY2) && (!hasAbility2))
+                        else if ((cursorIndex == (int) CursorID.ABILITY2) && (!lacksAbility2))
                         {
                             cursorIndex = run;
                         }
-                        else if ((cursorIndex == run) && (!hasAbility2))
+                        else if ((cursorIndex == run) && (!lacksAbility2))
                         {
                             cursorIndex = (int) CursorID.ABILITY2;
                         }
-                        else if ((cursorIndex == run) && (hasAbility2) && (hasAbility1))
+                        else if ((cursorIndex == run) && (lacksAbility2) && (lacksAbility1))
                         {
                             cursorIndex = (int) CursorID.ATTACK;
                         }
                         else if (cursorIndex == run)
                         {
-                            if ((hasAbility2) && (!hasAbility1))
+                            if ((lacksAbility2) && (!lacksAbility1))
                             {
                                 cursorIndex = (int) CursorID.ABILITY1;
                             }
@@ -845,33 +845,33 @@ namespace LootGrinder.Graphics.UI.Screens
                         {
                             cursorIndex = (int)CursorID.ATTACK;
                         }
-                        else if ((cursorIndex == (int)CursorID.ABILITY1) && (!hasAbility1))
+                        else if ((cursorIndex == (int)CursorID.ABILITY1) && (!lacksAbility1))
                         {
                             cursorIndex = defend;
                         }
-                        else if ((cursorIndex == defend) && (!hasAbility1))
+                        else if ((cursorIndex == defend) && (!lacksAbility1))
                         {
                             cursorIndex = (int)CursorID.ABILITY1;
                         }
-                        else if ((cursorIndex == defend) && (hasAbility1))
+                        else if ((cursorIndex == defend) && (lacksAbility1))
                         {
                             cursorIndex = (int)CursorID.ATTACK;
                         }
-                        else if ((cursorIndex == (int)CursorID.ABILITY2) && (!hasAbility2))
+                        else if ((cursorIndex == (int)CursorID.ABILITY2) && (!lacksAbility2))
                         {
                             cursorIndex = run;
                         }
-                        else if ((cursorIndex == run) && (!hasAbility2))
+                        else if ((cursorIndex == run) && (!lacksAbility2))
                         {
                             cursorIndex = (int)CursorID.ABILITY2;
                         }
-                        else if ((cursorIndex == run) && (hasAbility2) && (hasAbility1))
+                        else if ((cursorIndex == run) && (lacksAbility2) && (lacksAbility1))
                         {
                             cursorIndex = (int)CursorID.ATTACK;
                         }
                         else if (cursorIndex == run)
                         {
-                            if ((hasAbility2) && (!hasAbility1))
+                            if ((lacksAbility2) && (!lacksAbility1))
                             {
                                 cursorIndex = (int)CursorID.ABILITY1;
                             }
@@ -896,7 +896,7 @@ namespace LootGrinder.Graphics.UI.Screens
                             actionMenuPrimed = false;
                             SetTargetCursors(Spell.SpellTargetType.MONSTER_SINGLE);
 						}
-						else if ((cursorIndex == (int) CursorID.ABILITY1) && (!hasAbility1))
+						else if ((cursorIndex == (int) CursorID.ABILITY1) && (!lacksAbility1))
 						{
 							inputTimer = INPUT_TIMER_INTERVAL;
 
@@ -975,7 +975,7 @@ namespace LootGrinder.Graphics.UI.Screens
 								primaryAction = HeroBattleTypes.ABILITY1;
 							}
 						}
-						else if ((cursorIndex == ability2) && (!hasAbility2))
+						else if ((cursorIndex == ability2) && (!lacksAbility2))
 						{
 							inputTimer = INPUT_TIMER_INTERVAL;
 

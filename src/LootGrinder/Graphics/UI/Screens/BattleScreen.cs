@@ -506,21 +506,21 @@ namespace LootGrinder.Graphics.UI.Screens
 							spriteBatch.Draw(actionMenu, attackButton.Position, new Rectangle(0, 202, 125, 85), color);
 							if ((currentReadyHero.Ability1 != null) && (currentReadyHero.Ability1.ActionButtonFrame != Rectangle.Empty))
 							{
-								Color color2 = color;
+								Color ability1Color = color;
 								if ((currentReadyHero.GetStatus().HasSilence) && (currentReadyHero.Ability1.SilenceEffected))
 								{
-									color2 = new Color(0.4f, 0.4f, 0.4f, color.A / 255f);
+									ability1Color = new Color(0.4f, 0.4f, 0.4f, color.A / 255f);
 								}
-								spriteBatch.Draw(actionMenu, ability1Button.Position, currentReadyHero.Ability1.ActionButtonFrame, color2);
+								spriteBatch.Draw(actionMenu, ability1Button.Position, currentReadyHero.Ability1.ActionButtonFrame, ability1Color);
 							}
 							if ((currentReadyHero.Ability2 != null) && (currentReadyHero.Ability2.ActionButtonFrame != Rectangle.Empty))
 							{
-								Color color3 = color;
+								Color ability2Color = color;
 								if ((currentReadyHero.GetStatus().HasSilence) && (currentReadyHero.Ability2.SilenceEffected))
 								{
-									color3 = new Color(0.4f, 0.4f, 0.4f, color.A / 255f);
+									ability2Color = new Color(0.4f, 0.4f, 0.4f, color.A / 255f);
 								}
-								spriteBatch.Draw(actionMenu, ability2Button.Position, currentReadyHero.Ability2.ActionButtonFrame, color3);
+								spriteBatch.Draw(actionMenu, ability2Button.Position, currentReadyHero.Ability2.ActionButtonFrame, ability2Color);
 							}
 							spriteBatch.Draw(actionMenu, itemsButton.Position, new Rectangle(0, 288, 125, 85), color);
 							spriteBatch.Draw(actionMenu, defendButton.Position, new Rectangle(126, 288, 125, 85), color);
@@ -585,11 +585,11 @@ namespace LootGrinder.Graphics.UI.Screens
 						}
 						else if (indicatorPosition == -Vector2.One)
 						{
-							foreach (Vector2 vector4 in cursorLocations)
+							foreach (Vector2 location in cursorLocations)
 							{
-								if ((vector4.X < HERO_POSITION_X) && (vector4 != Vector2.One) && (vector4 != -Vector2.One))
+								if ((location.X < HERO_POSITION_X) && (location != Vector2.One) && (location != -Vector2.One))
 								{
-									list.Add(vector4);
+									list.Add(location);
 								}
 							}
 						}
@@ -1260,16 +1260,16 @@ namespace LootGrinder.Graphics.UI.Screens
 							{
 								cursorIndex--;
                                 SoundManager.Instance.PlaySound("select");
-								Vector2 vector2 = Vector2.Zero;
+								Vector2 nextPoint = Vector2.Zero;
 								if (cursorIndex >= 0)
 								{
-									vector2 = cursorLocations[cursorIndex];
+									nextPoint = cursorLocations[cursorIndex];
 								}
 								else
 								{
-									vector2 = Vector2.One;
+									nextPoint = Vector2.One;
 								}
-								if ((vector2.X >= HERO_POSITION_X) || (vector2 == -Vector2.One) || (vector2 == Vector2.One))
+								if ((nextPoint.X >= HERO_POSITION_X) || (nextPoint == -Vector2.One) || (nextPoint == Vector2.One))
 								{
 									do
 									{
@@ -1279,8 +1279,8 @@ namespace LootGrinder.Graphics.UI.Screens
 											cursorIndex -= 1;
 											break;
 										}
-										vector2 = cursorLocations[cursorIndex];
-										if (vector2.X >= HERO_POSITION_X)
+										nextPoint = cursorLocations[cursorIndex];
+										if (nextPoint.X >= HERO_POSITION_X)
 										{
 											cursorIndex -= 1;
 											break;
@@ -1315,16 +1315,16 @@ namespace LootGrinder.Graphics.UI.Screens
 							{
 								cursorIndex += 1;
 								SoundManager.Instance.PlaySound("select");
-								Vector2 point2 = Vector2.Zero;
+								Vector2 nextPoint = Vector2.Zero;
 								if (cursorIndex < cursorLocations.Count)
 								{
-									point2 = cursorLocations[cursorIndex];
+									nextPoint = cursorLocations[cursorIndex];
 								}
 								else
 								{
-									point2 = Vector2.One;
+									nextPoint = Vector2.One;
 								}
-								if ((point2.X >= HERO_POSITION_X) || (point2 == -Vector2.One) || (point2 == Vector2.One))
+								if ((nextPoint.X >= HERO_POSITION_X) || (nextPoint == -Vector2.One) || (nextPoint == Vector2.One))
 								{
 									do
 									{
@@ -1334,8 +1334,8 @@ namespace LootGrinder.Graphics.UI.Screens
 											cursorIndex += 1;
 											break;
 										}
-										point2 = cursorLocations[cursorIndex];
-										if (point2.X >= HERO_POSITION_X)
+										nextPoint = cursorLocations[cursorIndex];
+										if (nextPoint.X >= HERO_POSITION_X)
 										{
 											cursorIndex += 1;
 											break;
@@ -1401,18 +1401,18 @@ namespace LootGrinder.Graphics.UI.Screens
 					else if (gamepadstate.Buttons.A == ButtonState.Pressed)
 					{
 						inputTimer = INPUT_TIMER_INTERVAL;
-						bool isDead = true;
+						bool considerDeath = true;
 						Spell theSpell = SpellBook.GetSpell(currentReadyHero.CurrentCastOrUse);
 						if (theSpell != null)
 						{
-							isDead = !theSpell.DeadTargetable;
+							considerDeath = !theSpell.DeadTargetable;
 						}
 						else
 						{
 							Consumable item = ItemTypes.GetItem(currentReadyHero.CurrentCastOrUse) as Consumable;
 							if (item != null)
 							{
-								isDead = !item.DeadTargetable;
+								considerDeath = !item.DeadTargetable;
 							}
 						}
 						
@@ -1452,7 +1452,7 @@ namespace LootGrinder.Graphics.UI.Screens
 						}
 						else
 						{
-							Actor actor = BattleManager.Instance.TargetAtPosition(target, isDead);
+							Actor actor = BattleManager.Instance.TargetAtPosition(target, considerDeath);
 							if (actor != null)
 							{
                                 SoundManager.Instance.PlaySound("select");
@@ -1696,7 +1696,7 @@ namespace LootGrinder.Graphics.UI.Screens
 				readyQueue.Enqueue(actor);
 		} // HandleHeroActionReady
 
-		private void HandleMonsterDead(MonsterActor hero)
+		private void HandleMonsterDead(MonsterActor monster)
 		{
 			if (currentSubScreen == SubScreen.TARGET_SELECTION)
 			{

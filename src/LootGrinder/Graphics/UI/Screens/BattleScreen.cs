@@ -281,7 +281,7 @@ namespace LootGrinder.Graphics.UI.Screens
 
 			for (int i = 0; i < Player.Instance.Heroes.Count; i++)
 			{
-				atbGauge[i].Width = (int) (((float) Player.Instance.Heroes[i].GetATB().Position) / 255f * 100f * 1f);
+				atbGauge[i].Width = (int) (Player.Instance.Heroes[i].GetATB().Position / 255f * 100f * 1f);
 			}
 
 			if (currentSubScreen == SubScreen.TARGET_SELECTION)
@@ -452,18 +452,18 @@ namespace LootGrinder.Graphics.UI.Screens
 				{
 					color = Color.Yellow;
 				}
-				UIManager.Instance.DrawTextWithShadow(spriteBatch, hero.Name, new Vector2(358f, (float)(354 + 31 * i)), FontType.DEFAULT, color);
+				UIManager.Instance.DrawTextWithShadow(spriteBatch, hero.Name, new Vector2(358f, 354 + 31 * i), FontType.DEFAULT, color);
 				
 				short value = hero.GetAttributeHero().CurrentHitPoints;
 				string hitPoints = value.ToString();
 				Vector2 textSize = font.MeasureString(hitPoints);
 				int textX = Math.Max(580, 650 - (int) textSize.X);
-				UIManager.Instance.DrawTextWithShadow(spriteBatch, hitPoints, new Vector2((float) textX, (float)(354 + 31 * i)), FontType.DEFAULT, Color.White);
+				UIManager.Instance.DrawTextWithShadow(spriteBatch, hitPoints, new Vector2(textX, 354 + 31 * i), FontType.DEFAULT, Color.White);
 				
 				string magicPoints = hero.GetAttributeHero().CurrentMagicPoints.ToString();
 				textSize = font.MeasureString(magicPoints);
 				textX = Math.Max(670, 734 - (int) textSize.X);
-				UIManager.Instance.DrawTextWithShadow(spriteBatch, magicPoints, new Vector2((float) textX, (float)(354 + 31 * i)), FontType.DEFAULT, Color.White);
+				UIManager.Instance.DrawTextWithShadow(spriteBatch, magicPoints, new Vector2(textX, 354 + 31 * i), FontType.DEFAULT, Color.White);
 			}
 
 			int index = 0;
@@ -484,7 +484,7 @@ namespace LootGrinder.Graphics.UI.Screens
 
 					if (!isDuplicate)
 					{
-						UIManager.Instance.DrawTextWithShadow(spriteBatch, monster.Name, new Vector2(40f, (float)(354 + 31 * index)), FontType.DEFAULT, Color.White);
+						UIManager.Instance.DrawTextWithShadow(spriteBatch, monster.Name, new Vector2(40f, 354 + 31 * index), FontType.DEFAULT, Color.White);
 						++index;
 					}
 				}
@@ -497,8 +497,8 @@ namespace LootGrinder.Graphics.UI.Screens
 					if ((currentReadyHero != null) && (!currentReadyHero.GetAttributeHero().IsDead) && (actionTimer > 0))
 					{
 						Rectangle sourceRectangle = new Rectangle(0, 0, 392, 200);
-						spriteBatch.Draw(actionMenu, new Vector2(235f, 385f), sourceRectangle, new Color(30, 30, 30, 120), 0f, new Vector2((float) sourceRectangle.Width / 2f, (float) sourceRectangle.Height / 2f), new Vector2(1f, (float) actionTimer / (float) MAX_ACTION_TIMER), SpriteEffects.None, 0f);
-						spriteBatch.Draw(actionMenu, new Vector2(230f, 370f), sourceRectangle, Color.White, 0f, new Vector2((float) sourceRectangle.Width / 2f, (float) sourceRectangle.Height / 2f), new Vector2(1f, (float) actionTimer / (float) MAX_ACTION_TIMER), SpriteEffects.None, 0f);
+						spriteBatch.Draw(actionMenu, new Vector2(235f, 385f), sourceRectangle, new Color(30, 30, 30, 120), 0f, new Vector2(sourceRectangle.Width / 2f, sourceRectangle.Height / 2f), new Vector2(1f, (float) actionTimer / (float) MAX_ACTION_TIMER), SpriteEffects.None, 0f);
+						spriteBatch.Draw(actionMenu, new Vector2(230f, 370f), sourceRectangle, Color.White, 0f, new Vector2(sourceRectangle.Width / 2f, sourceRectangle.Height / 2f), new Vector2(1f, (float) actionTimer / (float) MAX_ACTION_TIMER), SpriteEffects.None, 0f);
 						
 						if (actionTimer >= 240f)
 						{
@@ -580,7 +580,7 @@ namespace LootGrinder.Graphics.UI.Screens
 								{
 									xOffset = 65;
 								}
-								list.Add(new Vector2((float)HERO_POSITION_X, heroPosition.Y - 48f) + new Vector2((float)xOffset, 0f));
+								list.Add(new Vector2(HERO_POSITION_X, heroPosition.Y - 48f) + new Vector2(xOffset, 0f));
 							}
 						}
 						else if (indicatorPosition == -Vector2.One)
@@ -608,8 +608,8 @@ namespace LootGrinder.Graphics.UI.Screens
 				else if (currentSubScreen == SubScreen.SPELL_MENU || currentSubScreen == SubScreen.ITEM_MENU)
 				{
 					Rectangle sourceRectangle = new Rectangle(0, 0, 392, 200);
-					spriteBatch.Draw(actionMenu, new Vector2(225f, 340f), sourceRectangle, new Color(30, 30, 30, 120), 0f, new Vector2((float) sourceRectangle.Width / 2f, (float) sourceRectangle.Height / 2f), new Vector2(1f, 1.5f), SpriteEffects.None, 0f);
-					spriteBatch.Draw(actionMenu, new Vector2(220f, 325f), sourceRectangle, Color.White, 0f, new Vector2((float) sourceRectangle.Width / 2f, (float) sourceRectangle.Height / 2f), new Vector2(1f, 1.5f), SpriteEffects.None, 0f);
+					spriteBatch.Draw(actionMenu, new Vector2(225f, 340f), sourceRectangle, new Color(30, 30, 30, 120), 0f, new Vector2(sourceRectangle.Width / 2f, sourceRectangle.Height / 2f), new Vector2(1f, 1.5f), SpriteEffects.None, 0f);
+					spriteBatch.Draw(actionMenu, new Vector2(220f, 325f), sourceRectangle, Color.White, 0f, new Vector2(sourceRectangle.Width / 2f, sourceRectangle.Height / 2f), new Vector2(1f, 1.5f), SpriteEffects.None, 0f);
 					
 					if ((inventoryList.Count > 0) && (inventoryList[0] is Consumable))
 					{
@@ -633,10 +633,10 @@ namespace LootGrinder.Graphics.UI.Screens
 						if (inventoryList[i] is Consumable)
 						{
 							Consumable item = inventoryList[i] as Consumable;
-							UIManager.Instance.DrawTextWithShadow(spriteBatch, item.Name, new Vector2(40f, (float)(190 + yOffset)), FontType.DEFAULT, Color.White);
+							UIManager.Instance.DrawTextWithShadow(spriteBatch, item.Name, new Vector2(40f, 190 + yOffset), FontType.DEFAULT, Color.White);
 							short quantity = Player.Instance.Inventory.Items[item];
 
-							UIManager.Instance.DrawTextWithShadow(spriteBatch, quantity.ToString(), new Vector2(330f, (float)(190 + yOffset)), FontType.DEFAULT, Color.White);
+							UIManager.Instance.DrawTextWithShadow(spriteBatch, quantity.ToString(), new Vector2(330f, 190 + yOffset), FontType.DEFAULT, Color.White);
 						}
 						else if (inventoryList[i] is Spell)
 						{
@@ -651,15 +651,15 @@ namespace LootGrinder.Graphics.UI.Screens
 								rectangle = new Rectangle(27, 477, 35, 35);
 							}
 
-							spriteBatch.Draw(actionMenu, new Vector2(30f, (float)(182 + yOffset)), rectangle, Color.White);
+							spriteBatch.Draw(actionMenu, new Vector2(30f, 182 + yOffset), rectangle, Color.White);
 
 							Color color = Color.White;
 							if (spell.MPCost > currentReadyHero.GetAttributeHero().CurrentMagicPoints)
 							{
 								color = new Color(128, 128, 128, 128);
 							}
-							UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Name, new Vector2(72f, (float)(188 + yOffset)), FontType.DEFAULT, color);
-							UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.MPCost + "MP", new Vector2(315f, (float)(190 + yOffset)), FontType.DEFAULT, color);
+							UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Name, new Vector2(72f, 188 + yOffset), FontType.DEFAULT, color);
+							UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.MPCost + "MP", new Vector2(315f, 190 + yOffset), FontType.DEFAULT, color);
 						}
 					}
 					DrawCursorArrow(spriteBatch, Color.White);
@@ -1602,7 +1602,7 @@ namespace LootGrinder.Graphics.UI.Screens
 			for (int i = 0; i < ITEMS_PER_PAGE; i++)
 			{
 				int yOffset = (i % ITEMS_PER_PAGE) * (0x20 + 8);
-				cursorLocations.Add(new Vector2(370f, (float) (203 + yOffset)));
+				cursorLocations.Add(new Vector2(370f, 203 + yOffset));
 			}
 		} // SetItemsCursors
 
@@ -1614,7 +1614,7 @@ namespace LootGrinder.Graphics.UI.Screens
 			if (targetType == Spell.SpellTargetType.SELF)
 			{
 				cursorIndex = 0;
-				cursorLocations.Add(new Vector2((float)HERO_POSITION_X, currentReadyHero.GetPosition().Position.Y - 48f));
+				cursorLocations.Add(new Vector2(HERO_POSITION_X, currentReadyHero.GetPosition().Position.Y - 48f));
 			}			
 			else if (targetType == Spell.SpellTargetType.MONSTER_MULTI_ONLY)
 			{
@@ -1666,7 +1666,7 @@ namespace LootGrinder.Graphics.UI.Screens
 					{
 						xOffset = 65;
 					}
-					cursorLocations.Add(new Vector2((float) HERO_POSITION_X, heroPosition.Y - 48f) + new Vector2((float) xOffset, 0f));
+					cursorLocations.Add(new Vector2(HERO_POSITION_X, heroPosition.Y - 48f) + new Vector2(xOffset, 0f));
 				}
 				if ((targetType == Spell.SpellTargetType.HERO_MULTI) || (targetType == Spell.SpellTargetType.MONSTER_MULTI))
 				{

@@ -454,8 +454,7 @@ namespace LootGrinder.Graphics.UI.Screens
 				}
 				UIManager.Instance.DrawTextWithShadow(spriteBatch, hero.Name, new Vector2(358f, 354 + 31 * i), FontType.DEFAULT, color);
 				
-				short value = hero.GetAttributeHero().CurrentHitPoints;
-				string hitPoints = value.ToString();
+				string hitPoints = hero.GetAttributeHero().CurrentHitPoints.ToString();
 				Vector2 textSize = font.MeasureString(hitPoints);
 				int textX = Math.Max(580, 650 - (int) textSize.X);
 				UIManager.Instance.DrawTextWithShadow(spriteBatch, hitPoints, new Vector2(textX, 354 + 31 * i), FontType.DEFAULT, Color.White);

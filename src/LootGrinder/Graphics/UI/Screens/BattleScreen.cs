@@ -628,7 +628,7 @@ namespace LootGrinder.Graphics.UI.Screens
 					
 					for (int i = selectedItemIndex; (i < inventoryList.Count) && (i < selectedItemIndex + ITEMS_PER_PAGE); i++)
 					{
-						int yOffset = (i - selectedItemIndex) % ITEMS_PER_PAGE * (0x20 + 8);
+						int yOffset = (i - selectedItemIndex) % ITEMS_PER_PAGE * (32 + 8);
 						if (inventoryList[i] is Consumable)
 						{
 							Consumable item = inventoryList[i] as Consumable;
@@ -1600,7 +1600,7 @@ namespace LootGrinder.Graphics.UI.Screens
 			cursorIndex = -1;
 			for (int i = 0; i < ITEMS_PER_PAGE; i++)
 			{
-				int yOffset = (i % ITEMS_PER_PAGE) * (0x20 + 8);
+				int yOffset = (i % ITEMS_PER_PAGE) * (32 + 8);
 				cursorLocations.Add(new Vector2(370f, 203 + yOffset));
 			}
 		} // SetItemsCursors

@@ -38,7 +38,7 @@ namespace LootGrinder.Graphics.UI.Screens {
                              fadecolor
                              );
 
-            int centerX = INPUT_TIMER_INTERVAL;
+            int centerX = 400;
             SpriteFont message_font = UIManager.Instance.GetFont(FontType.DEFAULT);
             string errorMessage = "An error occurred and we";
             Vector2 errorMeasure = message_font.MeasureString(errorMessage);

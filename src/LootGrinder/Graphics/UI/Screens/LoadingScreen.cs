@@ -53,7 +53,7 @@ namespace LootGrinder.Graphics.UI.Screens
             this.loadThread.Start(p);
         }
 
-        public override void Update(Microsoft.Xna.Framework.GameTime gameTime)
+        public override void Update(GameTime gameTime)
         {
             if (this.loadScreen != null)
             {
@@ -75,16 +75,16 @@ namespace LootGrinder.Graphics.UI.Screens
             }
         }
 
-        public override void Draw(Microsoft.Xna.Framework.GameTime gameTime, Microsoft.Xna.Framework.Graphics.SpriteBatch spriteBatch, float masterAlpha)
+        public override void Draw(GameTime gameTime, SpriteBatch spriteBatch, float masterAlpha)
         {
             spriteBatch.Begin();
-            Microsoft.Xna.Framework.Color mask = new Microsoft.Xna.Framework.Color(masterAlpha, masterAlpha, masterAlpha, masterAlpha);
+            Color mask = new Color(masterAlpha, masterAlpha, masterAlpha, masterAlpha);
             
             // Draw the loading bar
             spriteBatch.Draw(UIManager.Instance.BlankTexture, this.progress, null, mask);
 
             // Draw the background
-            spriteBatch.Draw(this.background, new Microsoft.Xna.Framework.Vector2(0, 208), mask);
+            spriteBatch.Draw(this.background, new Vector2(0, 208), mask);
             spriteBatch.End();
         }
 

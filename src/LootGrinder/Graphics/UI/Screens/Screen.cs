@@ -84,8 +84,7 @@ namespace LootGrinder.Graphics.UI.Screens
 
         public int GetLoadPercentage()
         {
-            int percentage = loadPercentage;
-            return percentage;
+            return loadPercentage;
         }
 
         public abstract void Load();

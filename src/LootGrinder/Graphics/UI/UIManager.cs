@@ -151,12 +151,12 @@ namespace LootGrinder.Graphics.UI
             {
                 if (lastScreen != null)
                 {
-                    lastScreen.Draw(gameTime, spriteBatch, (float)timer / 1000f);
+                    lastScreen.Draw(gameTime, spriteBatch, timer / 1000f);
                 }
                 if (currentScreen != null)
                 {
                     currentScreen.Draw(gameTime, spriteBatch,
-                        (float)(UIManager.SHIFT_TRANSITION - timer) / 250f);
+                        (SHIFT_TRANSITION - timer) / 250f);
                 }
             }
             catch (Exception ex)

@@ -8,8 +8,7 @@ namespace LootGrinder.Graphics.UI.Screens
 {
     /// <summary>
     /// Lets the player enter a code with the pad: up/down change a character, left/right move,
-    /// A enters the code, B or Back return to MAIN. No code is known, so every code is answered
-    /// as not valid.
+    /// A enters the code, B or Back return to MAIN. Every code is answered as not valid.
     /// </summary>
     public class CodeScreen : Screen
     {

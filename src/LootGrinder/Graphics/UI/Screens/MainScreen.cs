@@ -446,13 +446,13 @@ namespace LootGrinder.Graphics.UI.Screens
             spriteBatch.Begin();
             Color alpha = new Color(masterAlpha, masterAlpha, masterAlpha, masterAlpha);
 
-            float st = (float)(timer) / (TRANSITION * 2);
-            Color stuart = alpha;
-            if (st < masterAlpha)
+            float lastScreenFade = (float)(timer) / (TRANSITION * 2);
+            Color lastScreenAlpha = alpha;
+            if (lastScreenFade < masterAlpha)
             {
-                stuart = new Color(st, st, st, st);
+                lastScreenAlpha = new Color(lastScreenFade, lastScreenFade, lastScreenFade, lastScreenFade);
             }
-            if (st == 0)
+            if (lastScreenFade == 0)
             {
                 lastSubScreen = SubScreen.NONE;
             }
@@ -460,75 +460,75 @@ namespace LootGrinder.Graphics.UI.Screens
             switch (lastSubScreen)
             {
                 case SubScreen.MAIN:
-                    DrawMain(gameTime, spriteBatch, ref stuart);
+                    DrawMain(gameTime, spriteBatch, ref lastScreenAlpha);
                     break;
                 case SubScreen.GRIND:
-                    DrawGrind(gameTime, spriteBatch, ref stuart);
+                    DrawGrind(gameTime, spriteBatch, ref lastScreenAlpha);
                     break;
                 case SubScreen.INN:
-                    DrawInn(gameTime, spriteBatch, ref stuart);
+                    DrawInn(gameTime, spriteBatch, ref lastScreenAlpha);
                     break;
                 case SubScreen.SHOP:
-                    DrawShop(gameTime, spriteBatch, ref stuart);
+                    DrawShop(gameTime, spriteBatch, ref lastScreenAlpha);
                     break;
                 case SubScreen.ITEMS:
-                    DrawItems(gameTime, spriteBatch, ref stuart);
+                    DrawItems(gameTime, spriteBatch, ref lastScreenAlpha);
                     break;
                 case SubScreen.PARTY:
-                    DrawParty(gameTime, spriteBatch, ref stuart);
+                    DrawParty(gameTime, spriteBatch, ref lastScreenAlpha);
                     break;
                 case SubScreen.INFO:
-                    DrawInfo(gameTime, spriteBatch, ref stuart);
+                    DrawInfo(gameTime, spriteBatch, ref lastScreenAlpha);
                     break;
                 case SubScreen.SAVE:
-                    DrawSave(gameTime, spriteBatch, ref stuart);
+                    DrawSave(gameTime, spriteBatch, ref lastScreenAlpha);
                     break;
                 case SubScreen.QUIT:
-                    DrawQuit(gameTime, spriteBatch, ref stuart);
+                    DrawQuit(gameTime, spriteBatch, ref lastScreenAlpha);
                     break;
                 case SubScreen.TRIAL:
-                    DrawTrial(gameTime, spriteBatch, ref stuart);
+                    DrawTrial(gameTime, spriteBatch, ref lastScreenAlpha);
                     break;
             }
 
-            float dw = (float)(TRANSITION - timer) / (TRANSITION / 2);
-            Color willem = alpha;
-            if (dw < masterAlpha)
+            float currentScreenFade = (float)(TRANSITION - timer) / (TRANSITION / 2);
+            Color currentScreenAlpha = alpha;
+            if (currentScreenFade < masterAlpha)
             {
-                willem = new Color(dw, dw, dw, dw);
+                currentScreenAlpha = new Color(currentScreenFade, currentScreenFade, currentScreenFade, currentScreenFade);
             }
 
             switch (currentSubScreen)
             {
                 case SubScreen.MAIN:
-                    DrawMain(gameTime, spriteBatch, ref willem);
+                    DrawMain(gameTime, spriteBatch, ref currentScreenAlpha);
                     break;
                 case SubScreen.GRIND:
-                    DrawGrind(gameTime, spriteBatch, ref willem);
+                    DrawGrind(gameTime, spriteBatch, ref currentScreenAlpha);
                     break;
                 case SubScreen.INN:
-                    DrawInn(gameTime, spriteBatch, ref willem);
+                    DrawInn(gameTime, spriteBatch, ref currentScreenAlpha);
                     break;
                 case SubScreen.SHOP:
-                    DrawShop(gameTime, spriteBatch, ref willem);
+                    DrawShop(gameTime, spriteBatch, ref currentScreenAlpha);
                     break;
                 case SubScreen.ITEMS:
-                    DrawItems(gameTime, spriteBatch, ref willem);
+                    DrawItems(gameTime, spriteBatch, ref currentScreenAlpha);
                     break;
                 case SubScreen.PARTY:
-                    DrawParty(gameTime, spriteBatch, ref willem);
+                    DrawParty(gameTime, spriteBatch, ref currentScreenAlpha);
                     break;
                 case SubScreen.INFO:
-                    DrawInfo(gameTime, spriteBatch, ref willem);
+                    DrawInfo(gameTime, spriteBatch, ref currentScreenAlpha);
                     break;
                 case SubScreen.SAVE:
-                    DrawSave(gameTime, spriteBatch, ref willem);
+                    DrawSave(gameTime, spriteBatch, ref currentScreenAlpha);
                     break;
                 case SubScreen.QUIT:
-                    DrawQuit(gameTime, spriteBatch, ref willem);
+                    DrawQuit(gameTime, spriteBatch, ref currentScreenAlpha);
                     break;
                 case SubScreen.TRIAL:
-                    DrawTrial(gameTime, spriteBatch, ref willem);
+                    DrawTrial(gameTime, spriteBatch, ref currentScreenAlpha);
                     break;
             }
 
@@ -561,24 +561,24 @@ namespace LootGrinder.Graphics.UI.Screens
                 }
             }
 
-            Color beethoven = new Color(alpha.R, alpha.G, alpha.B, alpha.A);
+            Color saveIconAlpha = new Color(alpha.R, alpha.G, alpha.B, alpha.A);
             if (alpha.A >= JOB_STARTIN_X)
             {
-                beethoven.A = JOB_STARTIN_X;
+                saveIconAlpha.A = JOB_STARTIN_X;
             }
             spriteBatch.Draw(misc, new Vector2(665, 280), new Rectangle(0, 0, 103, 103),
-                 beethoven, saveRotation + (float)Math.PI / 4 + (saveRotation * .2f), new Vector2(51, 51), 0.8f,
+                 saveIconAlpha, saveRotation + (float)Math.PI / 4 + (saveRotation * .2f), new Vector2(51, 51), 0.8f,
                  SpriteEffects.None, 0.5f);
             if (alpha.A >= 240)
             {
-                beethoven.A = 240;
+                saveIconAlpha.A = 240;
             }
             else
             {
-                beethoven.A = alpha.A;
+                saveIconAlpha.A = alpha.A;
             }
             spriteBatch.Draw(misc, new Vector2(665, 280), new Rectangle(0, 0, 103, 103),
-                beethoven, saveRotation, new Vector2(51, 51), 1.0f, SpriteEffects.None, 0.5f);
+                saveIconAlpha, saveRotation, new Vector2(51, 51), 1.0f, SpriteEffects.None, 0.5f);
 
             string goldMessage = string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:N0}", Player.Instance.Gold);
             UIManager.Instance.DrawTextWithShadow(spriteBatch, goldMessage, new Vector2(520, 423), FontType.DEFAULT, alpha);

@@ -43,18 +43,18 @@ namespace LootGrinder.Graphics.UI.Screens
                     foreach (Logic.Spells.Spell spell in currentSpells)
                     {
                         int itemPositionY = 100 + itemsPositioner + (i * ITEM_SPACING);
-                        Color AlphaX = alpha;
+                        Color spellAlpha = alpha;
                         if (Player.Instance.Inventory.Spells.Contains(spell))
                         {
-                            AlphaX = Color.Gray;
-                            AlphaX.A = alpha.A;
+                            spellAlpha = Color.Gray;
+                            spellAlpha.A = alpha.A;
                         }
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Name, new Vector2(40, itemPositionY), LootGrinder.Graphics.UI.FontType.FONT_20, AlphaX);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Name, new Vector2(40, itemPositionY), LootGrinder.Graphics.UI.FontType.FONT_20, spellAlpha);
                         SpriteFont font = UIManager.Instance.GetFont(LootGrinder.Graphics.UI.FontType.FONT_20);
                         string priceText = spell.BuyPrice.ToString("#,# GP", CultureInfo.InvariantCulture);
                         Vector2 textSize = font.MeasureString(priceText);
                         int x = (int)Math.Max(280, 580 - (int)textSize.X);
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, priceText, new Vector2(x, 100 + itemsPositioner + (i * ITEM_SPACING)), LootGrinder.Graphics.UI.FontType.FONT_20, AlphaX);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, priceText, new Vector2(x, 100 + itemsPositioner + (i * ITEM_SPACING)), LootGrinder.Graphics.UI.FontType.FONT_20, spellAlpha);
                         ++i;
                     }
 
@@ -116,31 +116,30 @@ namespace LootGrinder.Graphics.UI.Screens
                     if (showItemInformation == true)
                     {
                         Logic.Spells.Spell spell = currentSpells[selectedItem];
-                        int itemPositionY = 0;
-                        itemPositionY = spell.BuyPrice;
+                        int price = spell.BuyPrice;
 
                         Vector2 pos = new Vector2(338, 158 + itemsPositioner + (selectedItem * ITEM_SPACING));
                         origin = new Vector2(400, 33);
                         spriteBatch.Draw(UIManager.Instance.GeneralTexture, pos, new Rectangle(0, 0, TRANSITION, 66), alpha, 0, origin, new Vector2(0.84f, 1.8f), SpriteEffects.None, 0f);
 
-                        Color AlphaX = alpha;
+                        Color spellAlpha = alpha;
                         if (Player.Instance.Inventory.Spells.Contains(spell))
                         {
-                            AlphaX = Color.Gray;
-                            AlphaX.A = alpha.A;
+                            spellAlpha = Color.Gray;
+                            spellAlpha.A = alpha.A;
                         }
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Name, new Vector2(30, pos.Y - 47), LootGrinder.Graphics.UI.FontType.DEFAULT, AlphaX);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Name, new Vector2(30, pos.Y - 47), LootGrinder.Graphics.UI.FontType.DEFAULT, spellAlpha);
 
                         if (spell.CastType == Weapon.AttackCategory.BLACK)
-                            UIManager.Instance.DrawTextWithShadow(spriteBatch, "DIAMOND", new Vector2(550, pos.Y - 47), LootGrinder.Graphics.UI.FontType.DEFAULT, AlphaX);
+                            UIManager.Instance.DrawTextWithShadow(spriteBatch, "DIAMOND", new Vector2(550, pos.Y - 47), LootGrinder.Graphics.UI.FontType.DEFAULT, spellAlpha);
                         else if (spell.CastType == Weapon.AttackCategory.WHITE)
-                            UIManager.Instance.DrawTextWithShadow(spriteBatch, "PEARL", new Vector2(570, pos.Y - 47), LootGrinder.Graphics.UI.FontType.DEFAULT, AlphaX);
+                            UIManager.Instance.DrawTextWithShadow(spriteBatch, "PEARL", new Vector2(570, pos.Y - 47), LootGrinder.Graphics.UI.FontType.DEFAULT, spellAlpha);
 
                         Vector2 length = UIManager.Instance.GetFont(LootGrinder.Graphics.UI.FontType.DEFAULT).MeasureString(spell.Description);
                         int offsetter = 10;
                         if (length.X <= 370)
                             offsetter = 40;
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Description, new Vector2(offsetter, pos.Y - 17), LootGrinder.Graphics.UI.FontType.DEFAULT, AlphaX);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Description, new Vector2(offsetter, pos.Y - 17), LootGrinder.Graphics.UI.FontType.DEFAULT, spellAlpha);
 
                         if (Player.Instance.Inventory.Spells.Contains(spell))
                         {
@@ -148,15 +147,15 @@ namespace LootGrinder.Graphics.UI.Screens
                         }
                         else
                         {
-                            string priceText = itemPositionY.ToString("#,# GP", CultureInfo.InvariantCulture);
+                            string priceText = price.ToString("#,# GP", CultureInfo.InvariantCulture);
 
                             UIManager.Instance.DrawTextWithShadow(spriteBatch, "Buy the spell for " + priceText, new Vector2(90, pos.Y + 20), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
                         }
                         purchaseAcceptButton.Position = new Vector2(540, pos.Y + 50);
-                        Color colorX = alpha;
-                        if (buying && itemPositionY > Player.Instance.Gold || Player.Instance.Inventory.Spells.Contains(spell))
-                            colorX = new Color(100, 100, 100, (int)alpha.A);
-                        spriteBatch.Draw(shop, purchaseAcceptButton.Position, new Rectangle(388, 183, 119, 45), colorX, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 1.0f);
+                        Color acceptAlpha = alpha;
+                        if (buying && price > Player.Instance.Gold || Player.Instance.Inventory.Spells.Contains(spell))
+                            acceptAlpha = new Color(100, 100, 100, (int)alpha.A);
+                        spriteBatch.Draw(shop, purchaseAcceptButton.Position, new Rectangle(388, 183, 119, 45), acceptAlpha, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 1.0f);
 
                         if (cursorIndex == 0)
                             pointerPos = new Vector2(180, pos.Y + 34);
@@ -287,17 +286,17 @@ namespace LootGrinder.Graphics.UI.Screens
                     {
                         LootGrinder.Logic.Items.Item item = currentItems[selectedItem];
                         string Action = "";
-                        int itemPositionY = 0;
+                        int price = 0;
                         int xOffset = 90;
                         if (buying == true)
                         {
                             Action = "Buy";
-                            itemPositionY = item.BuyPrice;
+                            price = item.BuyPrice;
                         }
                         else
                         {
                             Action = "Sell";
-                            itemPositionY = item.SellPrice;
+                            price = item.SellPrice;
                             xOffset = 75;
                         }
                         Vector2 pos = new Vector2(338, 158 + itemsPositioner + (selectedItem * ITEM_SPACING));
@@ -312,24 +311,24 @@ namespace LootGrinder.Graphics.UI.Screens
                             offsetter = 40;
                         UIManager.Instance.DrawTextWithShadow(spriteBatch, item.Description, new Vector2(offsetter, pos.Y - 17), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
 
-                        int totalAmount = this.purchaseCount * itemPositionY;
-                        Color wlala = alpha;
-                        if ((buying == true && totalAmount + itemPositionY > Player.Instance.Gold) || (buying == false && Player.Instance.Inventory.Items[item] == this.purchaseCount))
-                            wlala = new Color(100, 100, 100, (int)alpha.A);
+                        int totalAmount = this.purchaseCount * price;
+                        Color arrowAlpha = alpha;
+                        if ((buying == true && totalAmount + price > Player.Instance.Gold) || (buying == false && Player.Instance.Inventory.Items[item] == this.purchaseCount))
+                            arrowAlpha = new Color(100, 100, 100, (int)alpha.A);
 
                         purchaseUpButton.Position = new Vector2(160, pos.Y + 17);
                         UIManager.Instance.DrawTextWithShadow(spriteBatch, Action, new Vector2(xOffset, pos.Y + 20), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
-                        spriteBatch.Draw(UIManager.Instance.GeneralTexture, purchaseUpButton.Position, new Rectangle(988, 0, 37, 31), wlala);
+                        spriteBatch.Draw(UIManager.Instance.GeneralTexture, purchaseUpButton.Position, new Rectangle(988, 0, 37, 31), arrowAlpha);
                         string purchaseCountText = purchaseCount.ToString();
 
                         length = UIManager.Instance.GetFont(LootGrinder.Graphics.UI.FontType.DEFAULT).MeasureString(purchaseCountText);
                         UIManager.Instance.DrawTextWithShadow(spriteBatch, purchaseCountText, new Vector2(220 - (length.X / 4), pos.Y + 20), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
 
-                        wlala = alpha;
+                        arrowAlpha = alpha;
                         if (purchaseCount == 1)
-                            wlala = new Color(100, 100, 100, (int)alpha.A);
+                            arrowAlpha = new Color(100, 100, 100, (int)alpha.A);
                         purchaseDownButton.Position = new Vector2(250 + length.X - 18, pos.Y + 28);
-                        spriteBatch.Draw(UIManager.Instance.GeneralTexture, purchaseDownButton.Position + new Vector2(18, 0), new Rectangle(988, 0, 37, 31), wlala, 0.0f, new Vector2(18, 15), 1.0f, SpriteEffects.FlipHorizontally, 0.0f);
+                        spriteBatch.Draw(UIManager.Instance.GeneralTexture, purchaseDownButton.Position + new Vector2(18, 0), new Rectangle(988, 0, 37, 31), arrowAlpha, 0.0f, new Vector2(18, 15), 1.0f, SpriteEffects.FlipHorizontally, 0.0f);
 
                         UIManager.Instance.DrawTextWithShadow(spriteBatch, "for", new Vector2(300 + length.X, pos.Y + 20), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
 
@@ -338,10 +337,10 @@ namespace LootGrinder.Graphics.UI.Screens
                         UIManager.Instance.DrawTextWithShadow(spriteBatch, totalAmountText, new Vector2(370 + length.X, pos.Y + 20), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
 
                         purchaseAcceptButton.Position = new Vector2(540, pos.Y + 50);
-                        Color tntag = alpha;
+                        Color acceptAlpha = alpha;
                         if (buying && totalAmount > Player.Instance.Gold || !buying && this.purchaseCount > Player.Instance.Inventory.Items[item])
-                            tntag = new Color(100, 100, 100, (int)alpha.A);
-                        spriteBatch.Draw(shop, purchaseAcceptButton.Position, new Rectangle(388, 183, 119, 45), tntag, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 1.0f);
+                            acceptAlpha = new Color(100, 100, 100, (int)alpha.A);
+                        spriteBatch.Draw(shop, purchaseAcceptButton.Position, new Rectangle(388, 183, 119, 45), acceptAlpha, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 1.0f);
 
                         if (cursorIndex == 0)
                             pointerPos = new Vector2(180, pos.Y + 34);

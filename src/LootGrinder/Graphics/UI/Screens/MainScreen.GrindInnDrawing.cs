@@ -130,8 +130,8 @@ namespace LootGrinder.Graphics.UI.Screens
                 size = font.MeasureString(text);
                 UIManager.Instance.DrawTextWithShadow(spriteBatch, text, new Vector2(center - size.X / 2.0f, 270), FontType.DEFAULT, alpha);
 
-                if (alpha.A > ITEM_SPACING)
-                    yesColor = new Color(ITEM_SPACING, ITEM_SPACING, ITEM_SPACING, ITEM_SPACING);
+                if (alpha.A > 50)
+                    yesColor = new Color(50, 50, 50, 50);
             }
             else
             {
@@ -150,8 +150,8 @@ namespace LootGrinder.Graphics.UI.Screens
 
                 if (Logic.Player.Instance.Gold < cost)
                 {
-                    if (alpha.A > ITEM_SPACING)
-                        yesColor = new Color(ITEM_SPACING, ITEM_SPACING, ITEM_SPACING, ITEM_SPACING);
+                    if (alpha.A > 50)
+                        yesColor = new Color(50, 50, 50, 50);
                 }
             }
 

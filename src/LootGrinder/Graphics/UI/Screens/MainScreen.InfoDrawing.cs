@@ -215,7 +215,7 @@ namespace LootGrinder.Graphics.UI.Screens
                 }
 
                 if (currentSubScreen == SubScreen.INFO && cursorIndex > -1)
-                    spriteBatch.Draw(UIManager.Instance.GeneralTexture, cursorLocations[cursorIndex], new Rectangle(354, 434, ITEM_SPACING, 68), alpha, 0.0f,
+                    spriteBatch.Draw(UIManager.Instance.GeneralTexture, cursorLocations[cursorIndex], new Rectangle(354, 434, 50, 68), alpha, 0.0f,
                         new Vector2(0, 28), 1.0f, SpriteEffects.FlipHorizontally, 0.0f);
 
                 return;
@@ -234,7 +234,7 @@ namespace LootGrinder.Graphics.UI.Screens
                 SpriteFont defFont = UIManager.Instance.GetFont(FontType.DEFAULT);
 
                 Vector2 position = new Vector2(400, 33);
-                spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(400, 55), new Rectangle(0, 0, TRANSITION, 66), alpha, 0.0f,
+                spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(400, 55), new Rectangle(0, 0, 800, 66), alpha, 0.0f,
                     position, new Vector2(1.0f, 1.6f), SpriteEffects.None, 0.0f);
 
                 spriteBatch.End();
@@ -387,7 +387,7 @@ namespace LootGrinder.Graphics.UI.Screens
                     if (Player.Instance.Inventory.Jobs.Count == 0)
                     {
                         position = new Vector2(400, 33);
-                        spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(400, 130), new Rectangle(0, 0, TRANSITION, 66), alpha, 0.0f,
+                        spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(400, 130), new Rectangle(0, 0, 800, 66), alpha, 0.0f,
                             position, new Vector2(1.0f, 1.0f), SpriteEffects.None, 0.0f);
 
                         UIManager.Instance.DrawTextWithShadow(spriteBatch, "Gain new classes by fighting strong monsters!", new Vector2(45, 120), FontType.DEFAULT, alpha);
@@ -418,7 +418,7 @@ namespace LootGrinder.Graphics.UI.Screens
                     {
                         JobAbility jobAbility = jobAbilities[i];
                         int pos_x = 40 + (i % 2) * 410;
-                        int pos_y = JOB_STARTIN_X + (i / 2) * 32;
+                        int pos_y = 180 + (i / 2) * 32;
                         if (hero.Ability2 != null)
                         {
                             if (jobAbility.ToString() == hero.Ability2.ToString())
@@ -435,7 +435,7 @@ namespace LootGrinder.Graphics.UI.Screens
                     }
 
                     position = new Vector2(400, 33);
-                    spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(400, 130), new Rectangle(0, 0, TRANSITION, 66), alpha, 0.0f,
+                    spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(400, 130), new Rectangle(0, 0, 800, 66), alpha, 0.0f,
                         position, new Vector2(1.0f, 1.0f), SpriteEffects.None, 0.0f);
 
                     if (hero.Ability2 != null)
@@ -501,7 +501,7 @@ namespace LootGrinder.Graphics.UI.Screens
                     }
 
                     position = new Vector2(400, 33);
-                    spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(400, 130), new Rectangle(0, 0, TRANSITION, 66), alpha, 0.0f,
+                    spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(400, 130), new Rectangle(0, 0, 800, 66), alpha, 0.0f,
                         position, new Vector2(1.0f, 1.0f), SpriteEffects.None, 0.0f);
 
                     int count = 0;
@@ -512,7 +512,7 @@ namespace LootGrinder.Graphics.UI.Screens
                         if (spell.CastType != att_cat)
                             continue;
                         int pos_x = 190 + (count % 2) * 320;
-                        int pos_y = JOB_STARTIN_X + (count / 2) * 35;
+                        int pos_y = 180 + (count / 2) * 35;
 
                         if (selectedItem == count)
                         {
@@ -526,7 +526,7 @@ namespace LootGrinder.Graphics.UI.Screens
                                         Vector2.Zero, new Vector2(3.0f, 0.46f), SpriteEffects.None, 0.0f);
 
                             UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Description, new Vector2(add, 120), FontType.DEFAULT, alpha);
-                            castButton.Position = new Vector2(pos_x + JOB_STARTIN_X, pos_y-10);
+                            castButton.Position = new Vector2(pos_x + 180, pos_y-10);
                         }
 
                         count++;
@@ -584,7 +584,7 @@ namespace LootGrinder.Graphics.UI.Screens
                 SpriteFont defFont = UIManager.Instance.GetFont(FontType.DEFAULT);
 
                 //Drawing Backgrounds
-                spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(0, 0), new Rectangle(0, 0, TRANSITION, 66), alpha, 0.0f,
+                spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(0, 0), new Rectangle(0, 0, 800, 66), alpha, 0.0f,
                         Vector2.Zero, new Vector2(0.725f, 1.6f), SpriteEffects.None, 0.0f);
 
 
@@ -733,7 +733,7 @@ namespace LootGrinder.Graphics.UI.Screens
                     DrawSlider(gameTime, spriteBatch, 555, 270, ref alpha);
                 }
 
-                spriteBatch.Draw(UIManager.Instance.BlankTexture, new Rectangle(0, 120, TRANSITION, 150), Color.Black);
+                spriteBatch.Draw(UIManager.Instance.BlankTexture, new Rectangle(0, 120, 800, 150), Color.Black);
                 spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(582, 0), new Rectangle(0, 67, 600, 350), alpha, 0.0f,
                     Vector2.Zero, new Vector2(0.285f, 1.14f-0.005f), SpriteEffects.None, 0.0f);
 
@@ -970,7 +970,7 @@ namespace LootGrinder.Graphics.UI.Screens
                 {
                     position = new Vector2(338, 315 + itemsPositioner + selectedItem * ITEM_SPACING);
 
-                    spriteBatch.Draw(UIManager.Instance.GeneralTexture, position, new Rectangle(0, 0, TRANSITION, 66), alpha, 0.0f,
+                    spriteBatch.Draw(UIManager.Instance.GeneralTexture, position, new Rectangle(0, 0, 800, 66), alpha, 0.0f,
                         new Vector2(400, 33), new Vector2(0.9f, 1.5f), SpriteEffects.None, 0.0f);
 
                     DrawItemTexture(ref spriteBatch, it, new Vector2(10, position.Y - 40 - 8), alpha);

@@ -70,7 +70,7 @@ namespace LootGrinder.Graphics.UI.Screens
 
             Vector2 originBox400x33 = new Vector2(400, 33);
             spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(338, 46),
-                new Rectangle(0, 0, TRANSITION, 66), // Box400x33
+                new Rectangle(0, 0, 800, 66), // Box400x33
                 alpha,
                 0, originBox400x33,
                 new Vector2(0.84f, 1.4f), // Box400x33
@@ -134,7 +134,7 @@ namespace LootGrinder.Graphics.UI.Screens
                        338, (float)(145) + this.itemsPositioner + (this.selectedItem * ITEM_SPACING));
                     spriteBatch.Draw(
                         UIManager.Instance.GeneralTexture, popupPosition,
-                        new Rectangle(0, 0, TRANSITION, 66), // Box400x33
+                        new Rectangle(0, 0, 800, 66), // Box400x33
                         alpha,
                         0, new Vector2(400, 33),
                         new Vector2(0.84f, 1.5f), // Box400x33
@@ -242,22 +242,22 @@ namespace LootGrinder.Graphics.UI.Screens
                 if (Player.Instance.Formation == FormationPositions.BACK)
                 {
                     spriteBatch.Draw(
-                        this.shop, this.formationAButton.Position, new Rectangle(452, 0, 60, ITEM_SPACING),
+                        this.shop, this.formationAButton.Position, new Rectangle(452, 0, 60, 50),
                         alpha, 0, new Vector2(0f, 0f), 1f,
                         SpriteEffects.None, 1f);
                     spriteBatch.Draw(
-                        this.shop, this.formationBButton.Position + new Vector2(24, 20), new Rectangle(452, 51, 60, ITEM_SPACING),
+                        this.shop, this.formationBButton.Position + new Vector2(24, 20), new Rectangle(452, 51, 60, 50),
                         alpha, 0, new Vector2(24f, 20f), 0.8f,
                         SpriteEffects.None, 1f);
                 }
                 else
                 {
                     spriteBatch.Draw(
-                        this.shop, this.formationAButton.Position + new Vector2(24, 20), new Rectangle(452, 0, 60, ITEM_SPACING),
+                        this.shop, this.formationAButton.Position + new Vector2(24, 20), new Rectangle(452, 0, 60, 50),
                         alpha, 0, new Vector2(24f, 20f), 0.8f,
                         SpriteEffects.None, 1f);
                     spriteBatch.Draw(
-                        this.shop, this.formationBButton.Position, new Rectangle(452, 51, 60, ITEM_SPACING),
+                        this.shop, this.formationBButton.Position, new Rectangle(452, 51, 60, 50),
                         alpha, 0, new Vector2(0f, 0f), 1f,
                         SpriteEffects.None, 1f);
                 }
@@ -337,7 +337,7 @@ namespace LootGrinder.Graphics.UI.Screens
                 }
                 // Descriptor title box
                 spriteBatch.Draw(UIManager.Instance.GeneralTexture, Vector2.Zero, 
-                    new Rectangle(0, 0, TRANSITION, 66), // Box400x33
+                    new Rectangle(0, 0, 800, 66), // Box400x33
                     alpha, 0, Vector2.Zero, new Vector2(1f, 1f), SpriteEffects.None, 0
                 );
                 UIManager.Instance.DrawTextWithShadow(

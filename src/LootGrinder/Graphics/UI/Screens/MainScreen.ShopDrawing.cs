@@ -71,7 +71,7 @@ namespace LootGrinder.Graphics.UI.Screens
                     }
 
                     Vector2 origin = new Vector2(400, 33);
-                    spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(338, 46), new Rectangle(0, 0, TRANSITION, 66), Color.White, 0, origin, new Vector2(0.84f, 1.4f), SpriteEffects.None, 0f);
+                    spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(338, 46), new Rectangle(0, 0, 800, 66), Color.White, 0, origin, new Vector2(0.84f, 1.4f), SpriteEffects.None, 0f);
 
                     spriteBatch.Draw(misc, new Vector2(405, 15), new Rectangle(0, 105, 154, 63), alpha);
                     string goldText = string.Format(CultureInfo.InvariantCulture, "{0:N0}", Player.Instance.Gold);
@@ -120,7 +120,7 @@ namespace LootGrinder.Graphics.UI.Screens
 
                         Vector2 pos = new Vector2(338, 158 + itemsPositioner + (selectedItem * ITEM_SPACING));
                         origin = new Vector2(400, 33);
-                        spriteBatch.Draw(UIManager.Instance.GeneralTexture, pos, new Rectangle(0, 0, TRANSITION, 66), alpha, 0, origin, new Vector2(0.84f, 1.8f), SpriteEffects.None, 0f);
+                        spriteBatch.Draw(UIManager.Instance.GeneralTexture, pos, new Rectangle(0, 0, 800, 66), alpha, 0, origin, new Vector2(0.84f, 1.8f), SpriteEffects.None, 0f);
 
                         Color spellAlpha = alpha;
                         if (Player.Instance.Inventory.Spells.Contains(spell))
@@ -234,7 +234,7 @@ namespace LootGrinder.Graphics.UI.Screens
                     }
 
                     Vector2 origin = new Vector2(400, 33);
-                    spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(338, 46), new Rectangle(0, 0, TRANSITION, 66), Color.White, 0, origin, new Vector2(0.84f, 1.4f), SpriteEffects.None, 0f);
+                    spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(338, 46), new Rectangle(0, 0, 800, 66), Color.White, 0, origin, new Vector2(0.84f, 1.4f), SpriteEffects.None, 0f);
                     spriteBatch.Draw(misc, new Vector2(405, 15), new Rectangle(0, 105, 154, 63), alpha);
                     string goldText = string.Format(CultureInfo.InvariantCulture, "{0:N0}", Player.Instance.Gold);
                     UIManager.Instance.DrawTextWithShadow(spriteBatch, goldText, new Vector2(485, 60), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
@@ -301,7 +301,7 @@ namespace LootGrinder.Graphics.UI.Screens
                         }
                         Vector2 pos = new Vector2(338, 158 + itemsPositioner + (selectedItem * ITEM_SPACING));
                         origin = new Vector2(400, 33);
-                        spriteBatch.Draw(UIManager.Instance.GeneralTexture, pos, new Rectangle(0, 0, TRANSITION, 66), alpha, 0, origin, new Vector2(0.84f, 1.8f), SpriteEffects.None, 0f);
+                        spriteBatch.Draw(UIManager.Instance.GeneralTexture, pos, new Rectangle(0, 0, 800, 66), alpha, 0, origin, new Vector2(0.84f, 1.8f), SpriteEffects.None, 0f);
                         DrawItemTexture(ref spriteBatch, item, new Vector2(30, pos.Y - 47 - 9), alpha);
                         UIManager.Instance.DrawTextWithShadow(spriteBatch, item.Name, new Vector2(65, pos.Y - 47), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
 

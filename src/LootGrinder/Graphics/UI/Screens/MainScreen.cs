@@ -562,9 +562,9 @@ namespace LootGrinder.Graphics.UI.Screens
             }
 
             Color saveIconAlpha = new Color(alpha.R, alpha.G, alpha.B, alpha.A);
-            if (alpha.A >= JOB_STARTIN_X)
+            if (alpha.A >= 180)
             {
-                saveIconAlpha.A = JOB_STARTIN_X;
+                saveIconAlpha.A = 180;
             }
             spriteBatch.Draw(misc, new Vector2(665, 280), new Rectangle(0, 0, 103, 103),
                  saveIconAlpha, saveRotation + (float)Math.PI / 4 + (saveRotation * .2f), new Vector2(51, 51), 0.8f,

@@ -596,7 +596,7 @@ namespace LootGrinder.Graphics.UI.Screens {
                 {
                     return;
                 }
-                int maximum = Math.Max(0, (int)((currentItems.Count - 5.5f) * 50f));
+                int maximum = Math.Max(0, (int)((currentItems.Count - 5.5f) * ITEM_SPACING));
                 int offset = 0;
                 if (itemsPositioner != 0)
                 {
@@ -612,7 +612,7 @@ namespace LootGrinder.Graphics.UI.Screens {
                 {
                     return;
                 }
-                int maximum = Math.Max(0, (int)((currentSpells.Count - 5.5f) * 50f));
+                int maximum = Math.Max(0, (int)((currentSpells.Count - 5.5f) * ITEM_SPACING));
                 int offset = 0;
                 if (itemsPositioner != 0)
                 {

@@ -214,7 +214,7 @@ namespace LootGrinder.Graphics.UI.Screens
 
             currentItems = Player.Instance.Inventory.GetEquippableItems(hero, category);
 
-            currentItems.Sort(new LootGrinder.Logic.Items.ItemTypes.PriceHighToLowComparer());
+            currentItems.Sort(new ItemTypes.PriceHighToLowComparer());
         }
 
         private void CleanUpTempHeroes()

@@ -30,7 +30,7 @@ namespace LootGrinder.Graphics.UI.Screens
                 spriteBatch.Draw(shop, shopMagicButton.Position, new Rectangle(194, 183, 193, 182), alpha, 0, new Vector2(0, 0), 1f, SpriteEffects.None, 1.0f);
                 spriteBatch.Draw(misc, new Vector2(346, 406), new Rectangle(0, 105, 154, 63), alpha);
                 string priceText = string.Format(CultureInfo.InvariantCulture, "{0:N0}", Player.Instance.Gold);
-                UIManager.Instance.DrawTextWithShadow(spriteBatch, priceText, new Vector2(520, 423), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
+                UIManager.Instance.DrawTextWithShadow(spriteBatch, priceText, new Vector2(520, 423), FontType.DEFAULT, alpha);
             }
             else
             {
@@ -40,7 +40,7 @@ namespace LootGrinder.Graphics.UI.Screens
                         shopSeed = UtilityMath.Random.NextDouble();
                     currentSpells = SpellBook.CalculateStoreSpells(shopSeed);
                     int i = 0;
-                    foreach (Logic.Spells.Spell spell in currentSpells)
+                    foreach (Spell spell in currentSpells)
                     {
                         int itemPositionY = 100 + itemsPositioner + (i * ITEM_SPACING);
                         Color spellAlpha = alpha;
@@ -49,12 +49,12 @@ namespace LootGrinder.Graphics.UI.Screens
                             spellAlpha = Color.Gray;
                             spellAlpha.A = alpha.A;
                         }
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Name, new Vector2(40, itemPositionY), LootGrinder.Graphics.UI.FontType.FONT_20, spellAlpha);
-                        SpriteFont font = UIManager.Instance.GetFont(LootGrinder.Graphics.UI.FontType.FONT_20);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Name, new Vector2(40, itemPositionY), FontType.FONT_20, spellAlpha);
+                        SpriteFont font = UIManager.Instance.GetFont(FontType.FONT_20);
                         string priceText = spell.BuyPrice.ToString("#,# GP", CultureInfo.InvariantCulture);
                         Vector2 textSize = font.MeasureString(priceText);
                         int x = (int)Math.Max(280, 580 - (int)textSize.X);
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, priceText, new Vector2(x, 100 + itemsPositioner + (i * ITEM_SPACING)), LootGrinder.Graphics.UI.FontType.FONT_20, spellAlpha);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, priceText, new Vector2(x, 100 + itemsPositioner + (i * ITEM_SPACING)), FontType.FONT_20, spellAlpha);
                         ++i;
                     }
 
@@ -75,7 +75,7 @@ namespace LootGrinder.Graphics.UI.Screens
 
                     spriteBatch.Draw(misc, new Vector2(405, 15), new Rectangle(0, 105, 154, 63), alpha);
                     string goldText = string.Format(CultureInfo.InvariantCulture, "{0:N0}", Player.Instance.Gold);
-                    UIManager.Instance.DrawTextWithShadow(spriteBatch, goldText, new Vector2(485, 60), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
+                    UIManager.Instance.DrawTextWithShadow(spriteBatch, goldText, new Vector2(485, 60), FontType.DEFAULT, alpha);
 
                     //draw the tabs
                     origin = new Vector2(79, 35);
@@ -115,7 +115,7 @@ namespace LootGrinder.Graphics.UI.Screens
 
                     if (showItemInformation == true)
                     {
-                        Logic.Spells.Spell spell = currentSpells[selectedItem];
+                        Spell spell = currentSpells[selectedItem];
                         int price = spell.BuyPrice;
 
                         Vector2 pos = new Vector2(338, 158 + itemsPositioner + (selectedItem * ITEM_SPACING));
@@ -128,28 +128,28 @@ namespace LootGrinder.Graphics.UI.Screens
                             spellAlpha = Color.Gray;
                             spellAlpha.A = alpha.A;
                         }
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Name, new Vector2(30, pos.Y - 47), LootGrinder.Graphics.UI.FontType.DEFAULT, spellAlpha);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Name, new Vector2(30, pos.Y - 47), FontType.DEFAULT, spellAlpha);
 
                         if (spell.CastType == Weapon.AttackCategory.BLACK)
-                            UIManager.Instance.DrawTextWithShadow(spriteBatch, "DIAMOND", new Vector2(550, pos.Y - 47), LootGrinder.Graphics.UI.FontType.DEFAULT, spellAlpha);
+                            UIManager.Instance.DrawTextWithShadow(spriteBatch, "DIAMOND", new Vector2(550, pos.Y - 47), FontType.DEFAULT, spellAlpha);
                         else if (spell.CastType == Weapon.AttackCategory.WHITE)
-                            UIManager.Instance.DrawTextWithShadow(spriteBatch, "PEARL", new Vector2(570, pos.Y - 47), LootGrinder.Graphics.UI.FontType.DEFAULT, spellAlpha);
+                            UIManager.Instance.DrawTextWithShadow(spriteBatch, "PEARL", new Vector2(570, pos.Y - 47), FontType.DEFAULT, spellAlpha);
 
-                        Vector2 length = UIManager.Instance.GetFont(LootGrinder.Graphics.UI.FontType.DEFAULT).MeasureString(spell.Description);
+                        Vector2 length = UIManager.Instance.GetFont(FontType.DEFAULT).MeasureString(spell.Description);
                         int offsetter = 10;
                         if (length.X <= 370)
                             offsetter = 40;
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Description, new Vector2(offsetter, pos.Y - 17), LootGrinder.Graphics.UI.FontType.DEFAULT, spellAlpha);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Description, new Vector2(offsetter, pos.Y - 17), FontType.DEFAULT, spellAlpha);
 
                         if (Player.Instance.Inventory.Spells.Contains(spell))
                         {
-                            UIManager.Instance.DrawTextWithShadow(spriteBatch, "You already have this spell", new Vector2(90, pos.Y + 20), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
+                            UIManager.Instance.DrawTextWithShadow(spriteBatch, "You already have this spell", new Vector2(90, pos.Y + 20), FontType.DEFAULT, alpha);
                         }
                         else
                         {
                             string priceText = price.ToString("#,# GP", CultureInfo.InvariantCulture);
 
-                            UIManager.Instance.DrawTextWithShadow(spriteBatch, "Buy the spell for " + priceText, new Vector2(90, pos.Y + 20), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
+                            UIManager.Instance.DrawTextWithShadow(spriteBatch, "Buy the spell for " + priceText, new Vector2(90, pos.Y + 20), FontType.DEFAULT, alpha);
                         }
                         purchaseAcceptButton.Position = new Vector2(540, pos.Y + 50);
                         Color acceptAlpha = alpha;
@@ -195,28 +195,28 @@ namespace LootGrinder.Graphics.UI.Screens
                     }
 
                     int i = 0;
-                    foreach (Logic.Items.Item item in this.currentItems)
+                    foreach (Item item in this.currentItems)
                     {
                         int itemPositionY = 100 + itemsPositioner + (i * ITEM_SPACING);
 
                         DrawItemTexture(ref spriteBatch, item, new Vector2(40, itemPositionY - 6), alpha);
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, item.Name, new Vector2(75, itemPositionY), LootGrinder.Graphics.UI.FontType.FONT_20, Color.White);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, item.Name, new Vector2(75, itemPositionY), FontType.FONT_20, Color.White);
 
                         if (buying == true)
                         {
-                            SpriteFont font = UIManager.Instance.GetFont(LootGrinder.Graphics.UI.FontType.FONT_20);
+                            SpriteFont font = UIManager.Instance.GetFont(FontType.FONT_20);
                             string priceText = item.BuyPrice.ToString("#,# GP", CultureInfo.InvariantCulture);
                             Vector2 textSize = font.MeasureString(priceText);
                             int x = (int)Math.Max(280, 580 - (int)textSize.X);
-                            UIManager.Instance.DrawTextWithShadow(spriteBatch, priceText, new Vector2(x, 100 + itemsPositioner + (i * ITEM_SPACING)), LootGrinder.Graphics.UI.FontType.FONT_20, Color.White);
+                            UIManager.Instance.DrawTextWithShadow(spriteBatch, priceText, new Vector2(x, 100 + itemsPositioner + (i * ITEM_SPACING)), FontType.FONT_20, Color.White);
                         }
                         else
                         {
-                            SpriteFont font = UIManager.Instance.GetFont(LootGrinder.Graphics.UI.FontType.FONT_20);
+                            SpriteFont font = UIManager.Instance.GetFont(FontType.FONT_20);
                             string priceText = item.SellPrice.ToString("#,# GP", CultureInfo.InvariantCulture);
                             Vector2 textSize = font.MeasureString(priceText);
                             int x = (int)Math.Max(280, 580 - (int)textSize.X);
-                            UIManager.Instance.DrawTextWithShadow(spriteBatch, priceText, new Vector2(x, 100 + itemsPositioner + (i * ITEM_SPACING)), LootGrinder.Graphics.UI.FontType.FONT_20, Color.White);
+                            UIManager.Instance.DrawTextWithShadow(spriteBatch, priceText, new Vector2(x, 100 + itemsPositioner + (i * ITEM_SPACING)), FontType.FONT_20, Color.White);
                         }
                         ++i;
                     }
@@ -237,7 +237,7 @@ namespace LootGrinder.Graphics.UI.Screens
                     spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(338, 46), new Rectangle(0, 0, 800, 66), Color.White, 0, origin, new Vector2(0.84f, 1.4f), SpriteEffects.None, 0f);
                     spriteBatch.Draw(misc, new Vector2(405, 15), new Rectangle(0, 105, 154, 63), alpha);
                     string goldText = string.Format(CultureInfo.InvariantCulture, "{0:N0}", Player.Instance.Gold);
-                    UIManager.Instance.DrawTextWithShadow(spriteBatch, goldText, new Vector2(485, 60), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
+                    UIManager.Instance.DrawTextWithShadow(spriteBatch, goldText, new Vector2(485, 60), FontType.DEFAULT, alpha);
 
                     origin = new Vector2(79, 35);
                     if (buying == true)
@@ -284,7 +284,7 @@ namespace LootGrinder.Graphics.UI.Screens
 
                     if (showItemInformation == true)
                     {
-                        LootGrinder.Logic.Items.Item item = currentItems[selectedItem];
+                        Item item = currentItems[selectedItem];
                         string Action = "";
                         int price = 0;
                         int xOffset = 90;
@@ -303,13 +303,13 @@ namespace LootGrinder.Graphics.UI.Screens
                         origin = new Vector2(400, 33);
                         spriteBatch.Draw(UIManager.Instance.GeneralTexture, pos, new Rectangle(0, 0, 800, 66), alpha, 0, origin, new Vector2(0.84f, 1.8f), SpriteEffects.None, 0f);
                         DrawItemTexture(ref spriteBatch, item, new Vector2(30, pos.Y - 47 - 9), alpha);
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, item.Name, new Vector2(65, pos.Y - 47), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, item.Name, new Vector2(65, pos.Y - 47), FontType.DEFAULT, alpha);
 
-                        Vector2 length = UIManager.Instance.GetFont(LootGrinder.Graphics.UI.FontType.DEFAULT).MeasureString(item.Description);
+                        Vector2 length = UIManager.Instance.GetFont(FontType.DEFAULT).MeasureString(item.Description);
                         int offsetter = 10;
                         if (length.X <= 370)
                             offsetter = 40;
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, item.Description, new Vector2(offsetter, pos.Y - 17), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, item.Description, new Vector2(offsetter, pos.Y - 17), FontType.DEFAULT, alpha);
 
                         int totalAmount = this.purchaseCount * price;
                         Color arrowAlpha = alpha;
@@ -317,12 +317,12 @@ namespace LootGrinder.Graphics.UI.Screens
                             arrowAlpha = new Color(100, 100, 100, (int)alpha.A);
 
                         purchaseUpButton.Position = new Vector2(160, pos.Y + 17);
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, Action, new Vector2(xOffset, pos.Y + 20), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, Action, new Vector2(xOffset, pos.Y + 20), FontType.DEFAULT, alpha);
                         spriteBatch.Draw(UIManager.Instance.GeneralTexture, purchaseUpButton.Position, new Rectangle(988, 0, 37, 31), arrowAlpha);
                         string purchaseCountText = purchaseCount.ToString();
 
-                        length = UIManager.Instance.GetFont(LootGrinder.Graphics.UI.FontType.DEFAULT).MeasureString(purchaseCountText);
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, purchaseCountText, new Vector2(220 - (length.X / 4), pos.Y + 20), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
+                        length = UIManager.Instance.GetFont(FontType.DEFAULT).MeasureString(purchaseCountText);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, purchaseCountText, new Vector2(220 - (length.X / 4), pos.Y + 20), FontType.DEFAULT, alpha);
 
                         arrowAlpha = alpha;
                         if (purchaseCount == 1)
@@ -330,11 +330,11 @@ namespace LootGrinder.Graphics.UI.Screens
                         purchaseDownButton.Position = new Vector2(250 + length.X - 18, pos.Y + 28);
                         spriteBatch.Draw(UIManager.Instance.GeneralTexture, purchaseDownButton.Position + new Vector2(18, 0), new Rectangle(988, 0, 37, 31), arrowAlpha, 0.0f, new Vector2(18, 15), 1.0f, SpriteEffects.FlipHorizontally, 0.0f);
 
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, "for", new Vector2(300 + length.X, pos.Y + 20), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, "for", new Vector2(300 + length.X, pos.Y + 20), FontType.DEFAULT, alpha);
 
                         string totalAmountText = totalAmount.ToString("#,# GP", CultureInfo.InvariantCulture);
 
-                        UIManager.Instance.DrawTextWithShadow(spriteBatch, totalAmountText, new Vector2(370 + length.X, pos.Y + 20), LootGrinder.Graphics.UI.FontType.DEFAULT, alpha);
+                        UIManager.Instance.DrawTextWithShadow(spriteBatch, totalAmountText, new Vector2(370 + length.X, pos.Y + 20), FontType.DEFAULT, alpha);
 
                         purchaseAcceptButton.Position = new Vector2(540, pos.Y + 50);
                         Color acceptAlpha = alpha;

@@ -36,12 +36,12 @@ namespace LootGrinder.Graphics.UI.Screens
         private int trialTimer;
 
         private List<HeroActor> loadedHeroes = new List<HeroActor>(4);
-        private MainScreen.SubScreen currentSubScreen;
+        private SubScreen currentSubScreen;
 
-        private MainScreen.SubSubScreen currentSubSubScreen;
-        private MainScreen.SubScreen lastSubScreen;
+        private SubSubScreen currentSubSubScreen;
+        private SubScreen lastSubScreen;
 
-        private static MainScreen.CursorIDGrind lastGrindCursor;
+        private static CursorIDGrind lastGrindCursor;
         private float saveRotation;
 
         private bool buying;

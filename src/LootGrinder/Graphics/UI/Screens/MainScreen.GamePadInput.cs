@@ -1069,7 +1069,7 @@ namespace LootGrinder.Graphics.UI.Screens
                     else if (currentSubSubScreen == SubSubScreen.PARTY_USE && usedObject != null)
                     {
                         Spell spell = usedObject as Spell;
-                        Consumable item = (usedObject as Consumable);
+                        Consumable item = usedObject as Consumable;
                         HeroActor selectee = null;
 
                         #region back button

@@ -131,12 +131,12 @@ namespace LootGrinder.Graphics.UI.Screens {
             vitality = hero.GetAttributeHero().EffectiveVitality;
 
             int weaponAtk = 0;
-            if (((hero.GetEquipment().RightHand is Weapon)))
+            if (hero.GetEquipment().RightHand is Weapon)
             {
                 weaponAtk = ((Weapon)hero.GetEquipment().RightHand).Attack;
             }
             int weaponAtk2 = 0;
-            if (((hero.GetEquipment().LeftHand is Weapon)))
+            if (hero.GetEquipment().LeftHand is Weapon)
             {
                 weaponAtk2 = ((Weapon)hero.GetEquipment().LeftHand).Attack;
             }
@@ -238,12 +238,12 @@ namespace LootGrinder.Graphics.UI.Screens {
             }
 
             weaponAtk = 0;
-            if (((hero.GetEquipment().RightHand is Weapon)))
+            if (hero.GetEquipment().RightHand is Weapon)
             {
                 weaponAtk = ((Weapon)hero.GetEquipment().RightHand).Attack;
             }
             weaponAtk2 = 0;
-            if (((hero.GetEquipment().LeftHand is Weapon)))
+            if (hero.GetEquipment().LeftHand is Weapon)
             {
                 weaponAtk2 = ((Weapon)hero.GetEquipment().LeftHand).Attack;
             }
@@ -600,7 +600,7 @@ namespace LootGrinder.Graphics.UI.Screens {
                 int offset = 0;
                 if (itemsPositioner != 0)
                 {
-                    offset = (int)((420 - yBase) * (((float)(-itemsPositioner)/(float)maximum)));
+                    offset = (int)((420 - yBase) * (((float)(-itemsPositioner)/maximum)));
                 }
 
 
@@ -616,7 +616,7 @@ namespace LootGrinder.Graphics.UI.Screens {
                 int offset = 0;
                 if (itemsPositioner != 0)
                 {
-                    offset = (int)((420 - yBase) * (((float)(-itemsPositioner) / (float)maximum)));
+                    offset = (int)((420 - yBase) * (((float)(-itemsPositioner) / maximum)));
                 }
 
                 sliderPos = new Vector2(xBase, yBase + offset);

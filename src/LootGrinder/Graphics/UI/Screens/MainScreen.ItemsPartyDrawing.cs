@@ -131,7 +131,7 @@ namespace LootGrinder.Graphics.UI.Screens
                 if (selectedItem is Consumable && ((Consumable)selectedItem).UsableInUI)
                 {
                     Vector2 popupPosition = new Vector2(
-                       338, (float)(145) + this.itemsPositioner + (this.selectedItem * ITEM_SPACING));
+                       338, 145 + this.itemsPositioner + (this.selectedItem * ITEM_SPACING));
                     spriteBatch.Draw(
                         UIManager.Instance.GeneralTexture, popupPosition,
                         new Rectangle(0, 0, 800, 66), // Box400x33
@@ -143,11 +143,11 @@ namespace LootGrinder.Graphics.UI.Screens
                     );
                     this.DrawItemTexture(
                         ref spriteBatch, selectedItem,
-                        new Vector2((float)(97 - 67), (float)popupPosition.Y - 47 - 9), alpha
+                        new Vector2(97 - 67, popupPosition.Y - 47 - 9), alpha
                     );
                     UIManager.Instance.DrawTextWithShadow(
                         spriteBatch, selectedItem.Name,
-                        new Vector2((float)65, (float)popupPosition.Y - 47),
+                        new Vector2(65, popupPosition.Y - 47),
                         FontType.DEFAULT,
                         alpha
                     );
@@ -158,7 +158,7 @@ namespace LootGrinder.Graphics.UI.Screens
                     UIManager.Instance.DrawTextWithShadow(
                         spriteBatch,
                         selectedItem.Description,
-                        new Vector2((float)dim, (float)popupPosition.Y - 17),
+                        new Vector2(dim, popupPosition.Y - 17),
                         FontType.DEFAULT,
                         alpha
                     );
@@ -169,7 +169,7 @@ namespace LootGrinder.Graphics.UI.Screens
                         alpha, 0, new Vector2(0f, 0f), 1f,
                         SpriteEffects.None, 1f);
 
-                    arrowPosition = new Vector2(632, (float)popupPosition.Y + 50);
+                    arrowPosition = new Vector2(632, popupPosition.Y + 50);
                 }
             }
 

@@ -29,10 +29,10 @@ namespace LootGrinder.Graphics.UI.Screens
 				}
 				else
 				{
-					spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(200, 100), new Rectangle(0, 67, 600, 350), alpha, 0.00f, new Vector2(300 * 1, 170 * 1), new Vector2(0.55f, 0.50f), SpriteEffects.None, 0f);
-					spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(200, 300), new Rectangle(0, 67, 600, 350), alpha, 0.00f, new Vector2(300 * 1, 170 * 1), new Vector2(0.55f, 0.50f), SpriteEffects.None, 0f);
-					spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(590, 100), new Rectangle(0, 67, 600, 350), alpha, 0.00f, new Vector2(300 * 1, 170 * 1), new Vector2(0.55f, 0.50f), SpriteEffects.None, 0f);
-					spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(590, 300), new Rectangle(0, 67, 600, 350), alpha, 0.00f, new Vector2(300 * 1, 170 * 1), new Vector2(0.55f, 0.50f), SpriteEffects.None, 0f);
+					spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(200, 100), new Rectangle(0, 67, 600, 350), alpha, 0.00f, new Vector2(300, 170), new Vector2(0.55f, 0.50f), SpriteEffects.None, 0f);
+					spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(200, 300), new Rectangle(0, 67, 600, 350), alpha, 0.00f, new Vector2(300, 170), new Vector2(0.55f, 0.50f), SpriteEffects.None, 0f);
+					spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(590, 100), new Rectangle(0, 67, 600, 350), alpha, 0.00f, new Vector2(300, 170), new Vector2(0.55f, 0.50f), SpriteEffects.None, 0f);
+					spriteBatch.Draw(UIManager.Instance.GeneralTexture, new Vector2(590, 300), new Rectangle(0, 67, 600, 350), alpha, 0.00f, new Vector2(300, 170), new Vector2(0.55f, 0.50f), SpriteEffects.None, 0f);
 				
 					for (int i = 0; i < loadedHeroes.Count; i++)
 					{

@@ -53,7 +53,7 @@ namespace LootGrinder.Graphics.UI.Screens
                         SpriteFont font = UIManager.Instance.GetFont(FontType.FONT_20);
                         string priceText = spell.BuyPrice.ToString("#,# GP", CultureInfo.InvariantCulture);
                         Vector2 textSize = font.MeasureString(priceText);
-                        int x = (int)Math.Max(280, 580 - (int)textSize.X);
+                        int x = Math.Max(280, 580 - (int)textSize.X);
                         UIManager.Instance.DrawTextWithShadow(spriteBatch, priceText, new Vector2(x, 100 + itemsPositioner + (i * ITEM_SPACING)), FontType.FONT_20, spellAlpha);
                         ++i;
                     }
@@ -207,7 +207,7 @@ namespace LootGrinder.Graphics.UI.Screens
                             SpriteFont font = UIManager.Instance.GetFont(FontType.FONT_20);
                             string priceText = item.BuyPrice.ToString("#,# GP", CultureInfo.InvariantCulture);
                             Vector2 textSize = font.MeasureString(priceText);
-                            int x = (int)Math.Max(280, 580 - (int)textSize.X);
+                            int x = Math.Max(280, 580 - (int)textSize.X);
                             UIManager.Instance.DrawTextWithShadow(spriteBatch, priceText, new Vector2(x, 100 + itemsPositioner + (i * ITEM_SPACING)), FontType.FONT_20, Color.White);
                         }
                         else
@@ -215,7 +215,7 @@ namespace LootGrinder.Graphics.UI.Screens
                             SpriteFont font = UIManager.Instance.GetFont(FontType.FONT_20);
                             string priceText = item.SellPrice.ToString("#,# GP", CultureInfo.InvariantCulture);
                             Vector2 textSize = font.MeasureString(priceText);
-                            int x = (int)Math.Max(280, 580 - (int)textSize.X);
+                            int x = Math.Max(280, 580 - (int)textSize.X);
                             UIManager.Instance.DrawTextWithShadow(spriteBatch, priceText, new Vector2(x, 100 + itemsPositioner + (i * ITEM_SPACING)), FontType.FONT_20, Color.White);
                         }
                         ++i;

@@ -1699,8 +1699,7 @@ namespace LootGrinder.Graphics.UI.Screens
                                 if (cursorIndex == 0)
                                 {   
                                     SoundManager.Instance.PlaySound("equip");
-                                    HeroActor hero2 = Player.Instance.Heroes[selectedHero];
-                                    hero2.GetEquipment().AutoEquip();
+                                    Player.Instance.Heroes[selectedHero].GetEquipment().AutoEquip();
 
                                     SetItemList();
                                 }

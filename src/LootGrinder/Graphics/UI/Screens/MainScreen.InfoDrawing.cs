@@ -538,8 +538,7 @@ namespace LootGrinder.Graphics.UI.Screens
                         position = defFont.MeasureString(spell.Name);
                         UIManager.Instance.DrawTextWithShadow(spriteBatch, spell.Name, new Vector2(pos_x, pos_y), FontType.DEFAULT, txt_alpha);
 
-                        int txt_tmp = spell.MPCost;
-                        txt = txt_tmp + " MP";
+                        txt = spell.MPCost + " MP";
                         position = defFont.MeasureString(txt);
                         pos_x = Math.Max(pos_x+185, pos_x+220 - (int)position.X);
                         position = new Vector2(pos_x, pos_y);

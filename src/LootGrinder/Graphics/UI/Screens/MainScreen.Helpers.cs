@@ -396,9 +396,9 @@ namespace LootGrinder.Graphics.UI.Screens {
                     }
                     else if (hero.GetEquipment().RightHand is Weapon && hero.GetEquipment().RightHand.Name != "Empty")
                     {
-                        Weapon gF = hero.GetEquipment().RightHand as Weapon;
+                        Weapon oldWeapon = hero.GetEquipment().RightHand as Weapon;
 
-                        int gear2 = gF.Attack + ((gF.StatAgility + gF.StatMagic + gF.StatStrength + gF.StatVitality) * 10);
+                        int gear2 = oldWeapon.Attack + ((oldWeapon.StatAgility + oldWeapon.StatMagic + oldWeapon.StatStrength + oldWeapon.StatVitality) * 10);
 
                         if (gear2 < gear)
                         {
@@ -411,9 +411,9 @@ namespace LootGrinder.Graphics.UI.Screens {
                     }
                     else if (hero.GetEquipment().LeftHand is Weapon && hero.GetEquipment().LeftHand.Name != "Empty")
                     {
-                        Weapon gF = hero.GetEquipment().LeftHand as Weapon;
+                        Weapon oldWeapon = hero.GetEquipment().LeftHand as Weapon;
 
-                        int gear2 = gF.Attack + ((gF.StatAgility + gF.StatMagic + gF.StatStrength + gF.StatVitality) * 10);
+                        int gear2 = oldWeapon.Attack + ((oldWeapon.StatAgility + oldWeapon.StatMagic + oldWeapon.StatStrength + oldWeapon.StatVitality) * 10);
 
                         if (gear2 < gear)
                         {

@@ -283,9 +283,9 @@ namespace LootGrinder.Graphics.UI.Screens
                         equipCount2 = ((JobAbilityEquippable)hero.Ability2).EquippableWeapons.Count + ((JobAbilityEquippable)hero.Ability2).EquippableArmor.Count;
 
                     int total = (h_job.EquipableWeapons.Count + h_job.EquipableArmor.Count + equipCount+equipCount2) * 33;
-                    int nocursor = (level_x - 120 - total) / 2;
+                    int icon_offset = (level_x - 120 - total) / 2;
 
-                    position = new Vector2(120 + nocursor, 58);
+                    position = new Vector2(120 + icon_offset, 58);
 
                     foreach (WeaponType wt in h_job.EquipableWeapons)
                     {
@@ -905,7 +905,7 @@ namespace LootGrinder.Graphics.UI.Screens
                 if (hero.GetEquipment().LeftHand is Weapon)
                     attack_2 = ((Weapon)hero.GetEquipment().LeftHand).Attack;
 
-                int current_item = Math.Max(attack_1, attack_2);
+                int current_stat = Math.Max(attack_1, attack_2);
 
                 io_stat = "" + atk;
 
@@ -914,11 +914,11 @@ namespace LootGrinder.Graphics.UI.Screens
                 position = new Vector2(level_x, 260);
 
                 stat_alpha = Color.White;
-                if (atk > current_item)
+                if (atk > current_stat)
                 {
                     stat_alpha = Color.Yellow;
                 }
-                else if (atk < current_item)
+                else if (atk < current_stat)
                 {
                     stat_alpha = Color.Gray;
                 }
@@ -927,7 +927,7 @@ namespace LootGrinder.Graphics.UI.Screens
                 position = new Vector2(587, 285);
                 UIManager.Instance.DrawTextWithShadow(spriteBatch, "Defense", position, FontType.DEFAULT, alpha);
 
-                current_item = hero.GetEquipment().GetDefense();
+                current_stat = hero.GetEquipment().GetDefense();
 
                 io_stat = "" + def;
 
@@ -947,7 +947,7 @@ namespace LootGrinder.Graphics.UI.Screens
 
                 position = new Vector2(587, 340);
                 UIManager.Instance.DrawTextWithShadow(spriteBatch, "M Defense", position, FontType.DEFAULT, alpha);
-                current_item = hero.GetEquipment().GetMagicDefense();
+                current_stat = hero.GetEquipment().GetMagicDefense();
 
                 io_stat = "" + mdef;
 

@@ -43,7 +43,7 @@ namespace LootGrinder.Graphics.UI.Screens
 
             if (inputTimer <= 0)
             {
-                // Back is handled with B by each sub-screen below (handling it here too sent ITEMS/PARTY/SAVE on to QUIT)
+                // Back is handled with B by each sub-screen below
                 #region menus
 
 

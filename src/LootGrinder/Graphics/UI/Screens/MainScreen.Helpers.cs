@@ -148,16 +148,16 @@ namespace LootGrinder.Graphics.UI.Screens {
 
             if (selectedItem == null) { return; }
 
-            bool w1 = selectedItem is Weapon;
+            bool selectedIsWeapon = selectedItem is Weapon;
             Weapon sW = selectedItem as Weapon;
             Armor sA = selectedItem as Armor;
 
-            bool r1 = replacedItem != null;
-            bool w2 = replacedItem is Weapon;
+            bool hasReplaced = replacedItem != null;
+            bool replacedIsWeapon = replacedItem is Weapon;
             Weapon rW = replacedItem as Weapon;
             Armor rA = replacedItem as Armor;
 
-            if (w1)
+            if (selectedIsWeapon)
             {
                 strength = strength + sW.StatStrength;
             }
@@ -165,9 +165,9 @@ namespace LootGrinder.Graphics.UI.Screens {
             {
                 strength = strength + sA.StatStrength;
             }
-            if (r1)
+            if (hasReplaced)
             {
-                if (w2)
+                if (replacedIsWeapon)
                 {
                     strength = strength - rW.StatStrength;
                 }
@@ -177,7 +177,7 @@ namespace LootGrinder.Graphics.UI.Screens {
                 }
             }
 
-            if (w1)
+            if (selectedIsWeapon)
             {
                 agility = agility + sW.StatAgility;
             }
@@ -185,9 +185,9 @@ namespace LootGrinder.Graphics.UI.Screens {
             {
                 agility = agility + sA.StatAgility;
             }
-            if (r1)
+            if (hasReplaced)
             {
-                if (w2)
+                if (replacedIsWeapon)
                 {
                     agility = agility - rW.StatAgility;
                 }
@@ -197,7 +197,7 @@ namespace LootGrinder.Graphics.UI.Screens {
                 }
             }
 
-            if (w1)
+            if (selectedIsWeapon)
             {
                 magic = magic + sW.StatMagic;
             }
@@ -205,9 +205,9 @@ namespace LootGrinder.Graphics.UI.Screens {
             {
                 magic = magic + sA.StatMagic;
             }
-            if (r1)
+            if (hasReplaced)
             {
-                if (w2)
+                if (replacedIsWeapon)
                 {
                     magic = magic - rW.StatMagic;
                 }
@@ -217,7 +217,7 @@ namespace LootGrinder.Graphics.UI.Screens {
                 }
             }
 
-            if (w1)
+            if (selectedIsWeapon)
             {
                 vitality = vitality + sW.StatVitality;
             }
@@ -225,9 +225,9 @@ namespace LootGrinder.Graphics.UI.Screens {
             {
                 vitality = vitality + sA.StatVitality;
             }
-            if (r1)
+            if (hasReplaced)
             {
-                if (w2)
+                if (replacedIsWeapon)
                 {
                     vitality = vitality - rW.StatVitality;
                 }
@@ -251,7 +251,7 @@ namespace LootGrinder.Graphics.UI.Screens {
             switch (selectedCategory)
             {
                 case 0:
-                    if (w1)
+                    if (selectedIsWeapon)
                     {
                         weaponAtk = sW.Attack;
                         if (hero.GetEquipment().LeftHand is Weapon)
@@ -265,7 +265,7 @@ namespace LootGrinder.Graphics.UI.Screens {
                     }
                     break;
                 case 1:
-                    if (w1)
+                    if (selectedIsWeapon)
                     {
                         weaponAtk2 = sW.Attack;
                         if (hero.GetEquipment().RightHand is Weapon)
@@ -283,21 +283,21 @@ namespace LootGrinder.Graphics.UI.Screens {
             attack = Math.Max(weaponAtk, weaponAtk2);
 
 
-            if (!w1)
+            if (!selectedIsWeapon)
             {
                 defense = defense + sA.Defense;
             }
-            if (r1 && !w2)
+            if (hasReplaced && !replacedIsWeapon)
             {
                 defense = defense - rA.Defense;
             }
 
 
-            if (!w1)
+            if (!selectedIsWeapon)
             {
                 mdefense = mdefense + sA.MagicDefense;
             }
-            if (r1 && !w2)
+            if (hasReplaced && !replacedIsWeapon)
             {
                 mdefense = mdefense - rA.MagicDefense;
             }

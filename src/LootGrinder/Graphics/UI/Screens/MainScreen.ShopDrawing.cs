@@ -90,19 +90,19 @@ namespace LootGrinder.Graphics.UI.Screens
                         pointerPos = new Vector2(395, 47);
                     else
                     {
-                        int second = ((currentSpells.Count + 2) - cursorIndex);
+                        int rowsToEnd = ((currentSpells.Count + 2) - cursorIndex);
                         if (currentSpells.Count < 6)
-                            second += (6 - currentSpells.Count);
+                            rowsToEnd += (6 - currentSpells.Count);
 
-                        if (second == 5)
+                        if (rowsToEnd == 5)
                             pointerPos = new Vector2(565, 167);
-                        else if (second == 4)
+                        else if (rowsToEnd == 4)
                             pointerPos = new Vector2(565, 217);
-                        else if (second == 3)
+                        else if (rowsToEnd == 3)
                             pointerPos = new Vector2(565, 267);
-                        else if (second == 2)
+                        else if (rowsToEnd == 2)
                             pointerPos = new Vector2(565, 317);
-                        else if (second == 1)
+                        else if (rowsToEnd == 1)
                             pointerPos = new Vector2(565, 367);
                         else
                             pointerPos = new Vector2(565, 117);
@@ -258,20 +258,20 @@ namespace LootGrinder.Graphics.UI.Screens
                         pointerPos = new Vector2(395, 47);
                     else
                     {
-                        int second = ((currentItems.Count + 2) - cursorIndex);
+                        int rowsToEnd = ((currentItems.Count + 2) - cursorIndex);
                         if (currentItems.Count < 6)
-                            second += (6 - currentItems.Count);
+                            rowsToEnd += (6 - currentItems.Count);
 
 
-                        if (second == 5)
+                        if (rowsToEnd == 5)
                             pointerPos = new Vector2(565, 167);
-                        else if (second == 4)
+                        else if (rowsToEnd == 4)
                             pointerPos = new Vector2(565, 217);
-                        else if (second == 3)
+                        else if (rowsToEnd == 3)
                             pointerPos = new Vector2(565, 267);
-                        else if (second == 2)
+                        else if (rowsToEnd == 2)
                             pointerPos = new Vector2(565, 317);
-                        else if (second == 1)
+                        else if (rowsToEnd == 1)
                             pointerPos = new Vector2(565, 367);
                         else
                             pointerPos = new Vector2(565, 117);

@@ -5,8 +5,6 @@ using LootGrinder.Graphics.UI.Widgets;
 
 namespace LootGrinder.Graphics.UI.Screens {
     public class ErrorScreen : Screen {
-        private const int INPUT_TIMER_INTERVAL = 400;
-
         private Texture2D shop;
         private int inputTimer;
         private TouchSpot acceptButton = new TouchSpot(new Rectangle(334, 295, 125, 50));

@@ -29,8 +29,8 @@ using Xunit;
 namespace LootGrinder.Tests
 {
     /// <summary>
-    /// Job 7 (battle: action menu, targeting, spells and items, pause, monsters' AI, particles) and
-    /// job 17 (songs per screen, sound effects), driven through the gamepad's stand-in.
+    /// Battles (action menu, targeting, spells and items, pause, monsters' AI, particles) and
+    /// audio (songs per screen, sound effects), driven through the gamepad's stand-in.
     /// </summary>
     [Collection("Game")]
     public class BattleTests

@@ -40,7 +40,7 @@ namespace LootGrinder.Tests
             this.output = output;
         }
 
-        // Job 6: each of the four worlds is chosen from MAIN -> GRIND and loads its own battle;
+        // Each of the four worlds is chosen from MAIN -> GRIND and loads its own battle;
         // its win counts towards that world's boss.
         [Theory]
         [InlineData(0, WorldTypes.FIELD, "field")]
@@ -72,7 +72,7 @@ namespace LootGrinder.Tests
                     Assert.Equal(0, WorldCounter(other));
         }
 
-        // Job 6: a boss area stays shut below 10 + 5 * level wins of its world, opens at it, and its win
+        // A boss area stays shut below 10 + 5 * level wins of its world, opens at it, and its win
         // grants the new class, its DropAlways loot and resets the counter (the next boss needs 15).
         [Theory]
         [InlineData(0, WorldTypes.DUNGEON, JobType.PEARL_WIZARD, "broadsword")]
@@ -114,7 +114,7 @@ namespace LootGrinder.Tests
             Assert.IsType<MainScreen>(UIManager.Instance.CurrentScreen);
         }
 
-        // Job 8: a Field battle from MAIN won by attacking; the victory messages advance with A and
+        // A Field battle from MAIN won by attacking; the victory messages advance with A and
         // the rewards arrive: gold, experience, class points, loot, levels with higher HP/MP.
         [Fact]
         public void FieldVictoryGivesRewardsAndLevels()
@@ -180,7 +180,7 @@ namespace LootGrinder.Tests
             Assert.Equal(1, Player.Instance.FieldCounter);
         }
 
-        // Job 8: Run from every hero ends the battle without rewards and returns to MAIN.
+        // Run from every hero ends the battle without rewards and returns to MAIN.
         [Fact]
         public void RunEscapesToMain()
         {
@@ -213,7 +213,7 @@ namespace LootGrinder.Tests
             Assert.All(Player.Instance.Heroes, h => Assert.Equal(0, h.CurrentXP));
         }
 
-        // Job 8: when every hero falls, GAMEOVER shows; any button goes to the title.
+        // When every hero falls, GAMEOVER shows; any button goes to the title.
         [Fact]
         public void DefeatShowsGameOverThenTitle()
         {
@@ -235,7 +235,7 @@ namespace LootGrinder.Tests
             Assert.IsType<TitleScreen>(UIManager.Instance.CurrentScreen);
         }
 
-        // Job 15: in trial no experience once the party's average level passes 7; the full version gives it.
+        // In trial no experience once the party's average level passes 7; the full version gives it.
         [Theory]
         [InlineData(true, 7, true)]
         [InlineData(true, 8, false)]

@@ -19,7 +19,7 @@ using SubSubScreen = LootGrinder.Graphics.UI.Screens.MainScreen.SubSubScreen;
 namespace LootGrinder.Tests
 {
     /// <summary>
-    /// The MAIN screen's jobs (issue 9: 5, 9-13), driven through the gamepad's stand-in from a new game.
+    /// The MAIN screen's menus, driven through the gamepad's stand-in from a new game.
     /// </summary>
     [Collection("Game")]
     public class MainMenuTests
@@ -85,7 +85,7 @@ namespace LootGrinder.Tests
 
         #endregion
 
-        /// <summary>Job 5: the six tiles, moving between them, B -> QUIT (No returns, Yes ends the program).</summary>
+        /// <summary>The six tiles, moving between them, B -> QUIT (No returns, Yes ends the program).</summary>
         [Fact]
         public void MainTilesOpenAndQuitAsks()
         {
@@ -140,7 +140,7 @@ namespace LootGrinder.Tests
             Assert.True(quit);
         }
 
-        /// <summary>Job 9: INN shows the cost; A pays and heals HP, MP and statuses when the gold suffices, else nothing.</summary>
+        /// <summary>INN shows the cost; A pays and heals HP, MP and statuses when the gold suffices, else nothing.</summary>
         [Fact]
         public void InnHealsForItsCostOnlyWithEnoughGold()
         {
@@ -180,7 +180,7 @@ namespace LootGrinder.Tests
             Assert.Equal(SubScreen.MAIN, Sub);
         }
 
-        /// <summary>Job 10: SHOP's four stalls; buy with +1/-1/Accept (gold falls, item arrives), sell (gold rises), too dear refused.</summary>
+        /// <summary>SHOP's four stalls; buy with +1/-1/Accept (gold falls, item arrives), sell (gold rises), too dear refused.</summary>
         [Fact]
         public void ShopBuysSellsAndRefusesWithoutGold()
         {
@@ -249,7 +249,7 @@ namespace LootGrinder.Tests
             Assert.Equal(SubScreen.MAIN, Sub);
         }
 
-        /// <summary>Job 11: a potion used on a hurt hero outside battle heals and is spent; on a hero at full HP it is refused.</summary>
+        /// <summary>A potion used on a hurt hero outside battle heals and is spent; on a hero at full HP it is refused.</summary>
         [Fact]
         public void ItemsPotionHealsHurtHeroAndIsRefusedAtFullHp()
         {
@@ -288,7 +288,7 @@ namespace LootGrinder.Tests
             Assert.Equal(-1, Field<int>("selectedItem"));
         }
 
-        /// <summary>Job 12: PARTY switches the formation front/back and opens a hero's INFO.</summary>
+        /// <summary>PARTY switches the formation front/back and opens a hero's INFO.</summary>
         [Fact]
         public void PartySwitchesFormationAndOpensHeroInfo()
         {
@@ -310,7 +310,7 @@ namespace LootGrinder.Tests
             Assert.Equal(SubScreen.PARTY, Sub);
         }
 
-        /// <summary>Job 13: INFO changes class among unlocked jobs, sets the secondary ability, equips per slot and Auto, casts Cure.</summary>
+        /// <summary>INFO changes class among unlocked jobs, sets the secondary ability, equips per slot and Auto, casts Cure.</summary>
         [Fact]
         public void InfoChangesClassAbilityEquipmentAndCastsCure()
         {

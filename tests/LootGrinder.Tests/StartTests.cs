@@ -18,7 +18,7 @@ namespace LootGrinder.Tests
             this.game = game;
         }
 
-        // Job 1: the start shows the logo, then the title with its menu; Back there quits.
+        // The start shows the logo, then the title with its menu; Back there quits.
         [Fact]
         public void StartShowsLogoThenTitleAndBackQuits()
         {
@@ -33,7 +33,7 @@ namespace LootGrinder.Tests
             PressUntilKillSwitch(Buttons.Back);
         }
 
-        // Job 1: EXIT in the title menu quits.
+        // EXIT in the title menu quits.
         [Fact]
         public void TitleExitQuits()
         {

@@ -47,7 +47,7 @@ namespace LootGrinder.Tests
             ControllingPlayer.SetValue(InputManager.Instance, null);
         }
 
-        // Job 2: Title → PLAY with no save: calibration, a new game (fresh party, FirstTimer kit, monsters), MAIN.
+        // Title → PLAY with no save: calibration, a new game (fresh party, FirstTimer kit, monsters), MAIN.
         [Fact]
         public void FirstRunPlayCalibratesAndStartsNewGame()
         {
@@ -74,7 +74,7 @@ namespace LootGrinder.Tests
             Assert.NotEmpty(Beastiary.Monsters);
         }
 
-        // Job 3: Title → PLAY with a save → LOADGAME shows the saved heroes; Load resumes the saved game
+        // Title → PLAY with a save → LOADGAME shows the saved heroes; Load resumes the saved game
         // (gold, inventory, formation, areas, levels, equipment, actor ids), even after playing on in this run.
         [Fact]
         public void LoadResumesTheSavedGame()
@@ -127,7 +127,7 @@ namespace LootGrinder.Tests
             Assert.All(p.Heroes, h => Assert.Same(h, ActorFactory.Instance.GetActor(h.ActorID)));
         }
 
-        // Job 3: on LOADGAME, Back returns to the title, and New Game starts over with a fresh party.
+        // On LOADGAME, Back returns to the title, and New Game starts over with a fresh party.
         [Fact]
         public void LoadGameBackReturnsAndNewGameStartsOver()
         {
@@ -155,7 +155,7 @@ namespace LootGrinder.Tests
             Assert.True(File.Exists(Path.Combine(saveDir, "heroes.dat")));   // the save is kept until overwritten
         }
 
-        // Job 3: a damaged save fails into a new game with its message (player.dat: at Load), or into the
+        // A damaged save fails into a new game with its message (player.dat: at Load), or into the
         // first-run path (heroes.dat: already at Title → PLAY); the damaged save is removed, nothing crashes.
         [Theory]
         [InlineData("player.dat")]
@@ -192,7 +192,7 @@ namespace LootGrinder.Tests
             Assert.False(File.Exists(Path.Combine(saveDir, "heroes.dat")));
         }
 
-        // Job 4: Title → CREDITS, and B returns to the title.
+        // Title → CREDITS, and B returns to the title.
         [Fact]
         public void CreditsAndBack()
         {
@@ -204,7 +204,7 @@ namespace LootGrinder.Tests
             Assert.IsType<TitleScreen>(UIManager.Instance.CurrentScreen);
         }
 
-        // Job 14 (full version): MAIN → SAVE → Save → Yes writes the six files; Code opens CodeScreen, an unknown
+        // Full version: MAIN → SAVE → Save → Yes writes the six files; Code opens CodeScreen, an unknown
         // code is not valid, B returns to MAIN; Reset view calibrates and returns to MAIN with the new RenderRect.
         [Fact]
         public void SaveCodeAndResetViewInFullVersion()
@@ -254,7 +254,7 @@ namespace LootGrinder.Tests
             Assert.IsType<MainScreen>(UIManager.Instance.CurrentScreen);
         }
 
-        // Job 14 (trial): MAIN → SAVE shows the TRIAL sub-screen; "purchase" buys nothing and leaves the game in
+        // Trial: MAIN → SAVE shows the TRIAL sub-screen; "purchase" buys nothing and leaves the game in
         // trial; No returns to MAIN; nothing is saved.
         [Fact]
         public void SaveInTrialShowsTrialScreen()
@@ -282,7 +282,7 @@ namespace LootGrinder.Tests
             Assert.False(Directory.Exists(saveDir) && Directory.EnumerateFiles(saveDir).Any());
         }
 
-        // Job 16: an exception in a screen's Update or in a Draw shows the ErrorScreen; a button returns to the title.
+        // An exception in a screen's Update or in a Draw shows the ErrorScreen; a button returns to the title.
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
